@@ -103,8 +103,8 @@ namespace ATV320Protection
         private void UpdateTransferRights(object[] result)
         {
             // Only an OK result is acted on, and result[1] must then hold the edited
-            // TransferRights. A cancelled dialog, or a null or empty result, writes nothing.
-            if (result != null && result.Length > 0 && (DialogBoxResult)result[0] == DialogBoxResult.OK)
+            // TransferRights. A cancelled dialog, or a result without that slot, writes nothing.
+            if (result != null && result.Length > 1 && (DialogBoxResult)result[0] == DialogBoxResult.OK)
             {
                 TransferRights _transferRights = (TransferRights)result[1];
                 // A confirmed write shows a confirmation message, and a failed one shows the error
