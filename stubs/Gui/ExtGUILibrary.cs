@@ -18,6 +18,7 @@ using ArchitectureLayer.Architecture;
 using GUILibraryInterfaces.Common.PropertyModel;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
+using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
 using ExtGUILibrary.Controls.Syncfusion.ExtPSGridGrouping;
@@ -273,7 +274,7 @@ namespace ExtGUILibrary.Panels
             var cell = psGrid1.Rows[e.RowIndex].Cells[e.ColumnIndex];
             var attribute = cell.Tag as IAttribute;
             if (attribute != null && Convert.ToString(cell.Value) != attribute.AsString())
-                attribute.ChangeFrom(this, Convert.ToString(cell.Value));
+                attribute.ChangeFromString(this, Convert.ToString(cell.Value));
             if (attribute != null)
                 cell.Value = attribute.AsString();
             Transition(e.RowIndex, e.ColumnIndex, false);
