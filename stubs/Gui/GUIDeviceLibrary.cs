@@ -44,9 +44,23 @@ namespace GUIDeviceLibrary.SafetyPopup
         public Button CancelButtonControl { get; } = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
 
         public SafetyPopupWindow(SafetyMessages.SafetyParameter parameter, ePopupButtonType buttonType)
+            : this(parameter.Category != null ? parameter.Category.Type + ": " + parameter.Category.Title : parameter.Id,
+                  parameter.StatementOfHazard, parameter.Category != null ? parameter.Category.StatementOfConsequence : "",
+                  parameter.StatementOfAvoidance, buttonType)
         {
-            var category = parameter.Category;
-            Text = category != null ? category.Type + ": " + category.Title : parameter.Id;
+        }
+
+        /// <summary>The popup over a SafetyParams bundle (the frame's safety warning dialog box).</summary>
+        public SafetyPopupWindow(SafetyParams safetyParams)
+            : this(safetyParams.SafetyType + ": " + safetyParams.Title, safetyParams.StatementOfHazard, safetyParams.StatementOfConsequence,
+                  safetyParams.StatementOfAvoidance, safetyParams.ButtonType == SafetyParams.ePopupButtonType.OK_ENABLED
+                      ? ePopupButtonType.OK_ENABLED : ePopupButtonType.OK_CANCEL_ENABLED)
+        {
+        }
+
+        private SafetyPopupWindow(string title, string hazard, string consequence, string avoidance, ePopupButtonType buttonType)
+        {
+            Text = title;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(420, 200);
@@ -54,9 +68,9 @@ namespace GUIDeviceLibrary.SafetyPopup
             {
                 Dock = DockStyle.Fill,
                 Padding = new Padding(8),
-                Text = parameter.StatementOfHazard + Environment.NewLine + Environment.NewLine
-                    + (category != null ? category.StatementOfConsequence + Environment.NewLine + Environment.NewLine : "")
-                    + parameter.StatementOfAvoidance,
+                Text = hazard + Environment.NewLine + Environment.NewLine
+                    + (string.IsNullOrEmpty(consequence) ? "" : consequence + Environment.NewLine + Environment.NewLine)
+                    + avoidance,
             };
             var bar = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
             if (buttonType == ePopupButtonType.OK_CANCEL_ENABLED)

@@ -81,9 +81,3 @@ namespace DD.FM.Architecture.SafetyParams
         }
     }
 }
-
-namespace DD.FM.Architecture
-{
-    /// <summary>The same catalogue as seen from DD.FM.Architecture (010 imports this namespace).</summary>
-    public class SafetyMessages : SafetyParams.SafetyMessages { }
-}
