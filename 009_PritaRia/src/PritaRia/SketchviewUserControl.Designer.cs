@@ -66,6 +66,8 @@ namespace PritaRia
         {
             this.IsAcceptDiscard = false;
             this.InitializeComponent();
+            this.valueControlType = (ValueControlType)(-1);
+            this.ValueControlType = ValueControlType.Combobox;
             this.mutex = new object();
             this.setControlEnabledDelegate = new SetControlEnabledDelegate(this.SetControlEnabled);
             this.setControlValueDelegate = new SetControlValueDelegate(this.SetControlValue);

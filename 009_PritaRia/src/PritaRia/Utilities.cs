@@ -27,7 +27,22 @@ namespace PritaRia
         /// Specifies a NumericUpDown value control type
         /// </summary>
         [Description("NumericUpDown")]
-        NumericUpDown
+        NumericUpDown,
+
+        /// <summary>
+        /// A combo box, as the business presenter names it
+        /// </summary>
+        Combo = Combobox,
+
+        /// <summary>
+        /// An IP address, edited in a textbox
+        /// </summary>
+        IpAddress = TextBox,
+
+        /// <summary>
+        /// A numeric value, edited in a NumericUpDown
+        /// </summary>
+        Numeric = NumericUpDown
     }
 
     /// <summary>
@@ -66,7 +81,7 @@ namespace PritaRia
         /// </summary>
         /// <param name="numericText">The numeric text.</param>
         /// <returns>The value without unit.</returns>      
-        public static string GetValueWithoutUnit(string numericText)
+        public static string GetValueWithoutUnit(this string numericText)
         {
             if (string.IsNullOrEmpty(numericText))
             {
