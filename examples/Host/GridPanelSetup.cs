@@ -20,8 +20,8 @@ namespace Host
         public static readonly string Configuration =
             "<GridPanel><ParameterManagerPortId value=\"" + GridPanelPMId + "\"/><Model id=\"" + ColumnsModelId + "\"/></GridPanel>";
 
-        /// <summary>Registers the column model's parameters manager (called once from HostSetup).</summary>
-        public static void Register(HostSetup host)
+        /// <summary>Registers the column model's parameters manager (once, when the first panel is made).</summary>
+        private static void Register(HostSetup host)
         {
             var columns = new ParametersManagerBrick();
             host.Kernel.ElementsProvider.AddElement(GridPanelPMId, columns);
@@ -31,6 +31,7 @@ namespace Host
         /// <summary>The panel listing the data set (a configuration or group of DeviceParameters); it loads when shown.</summary>
         public static ATV320DriveV1GridPanel Create(HostSetup host, string dataSetId)
         {
+            if (host.Kernel.ElementsProvider.GetElement(GridPanelPMId) == null) Register(host);
             var panel = new ATV320DriveV1GridPanel { Dock = DockStyle.Fill };
             panel.SetKernel(host.Kernel);
             panel.SetConfiguration(Configuration);

@@ -20,6 +20,7 @@ using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
+using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Parameters;
 using ExtGUILibrary.Controls.Syncfusion.ExtPSGridGrouping;
 
@@ -67,6 +68,7 @@ namespace ExtGUILibrary.Panels
         private string columnsPortId;
         private string columnsModelId;
         private IConfiguration dataSet;
+        private IGroup dataGroup;
         private readonly List<KeyValuePair<IAttribute, IAttributeValueChangedHandler>> headerHandlers = new List<KeyValuePair<IAttribute, IAttributeValueChangedHandler>>();
 
         public PSPropertyModel PSBackColor { get; set; } = new PSPropertyModel();
@@ -127,10 +129,10 @@ namespace ExtGUILibrary.Panels
         {
         }
 
-        /// <summary>Rows can be grouped (expanded/collapsed) when the data set has sub-configurations.</summary>
+        /// <summary>Rows can be grouped (expanded/collapsed) when the data set has sub-configurations or sub-groups.</summary>
         public bool ExpandCollapseSupported()
         {
-            return dataSet != null && dataSet.GetSubConfigurations().Any();
+            return (dataSet != null && dataSet.GetSubConfigurations().Any()) || (dataGroup != null && dataGroup.GetSubgroups().Any());
         }
 
         public bool SearchSupported()
@@ -190,6 +192,7 @@ namespace ExtGUILibrary.Panels
             foreach (var h in headerHandlers) h.Key.ValueChanged -= h.Value;
             headerHandlers.Clear();
             dataSet = null;
+            dataGroup = null;
             IConfiguration columns = null;
             if (kernel != null && columnsPortId != null && columnsModelId != null)
             {
@@ -230,10 +233,11 @@ namespace ExtGUILibrary.Panels
             if (dataModel != null)
             {
                 dataSet = dataModel.GetConfiguration(dataSetId);
+                dataGroup = dataSet == null ? dataModel.GetGroup(dataSetId) : null;
                 if (dataSet != null)
                     parameters = dataSet.GetParameters();
-                else if (dataModel.GetGroup(dataSetId) != null)
-                    parameters = dataModel.GetGroup(dataSetId).GetParameters();
+                else if (dataGroup != null)
+                    parameters = dataGroup.GetParameters();
             }
             if (parameters == null) return;
 
