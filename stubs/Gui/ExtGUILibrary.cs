@@ -69,7 +69,7 @@ namespace ExtGUILibrary.Panels
         private string columnsModelId;
         private IConfiguration dataSet;
         private IGroup dataGroup;
-        private readonly List<KeyValuePair<IAttribute, IAttributeValueChangedHandler>> headerHandlers = new List<KeyValuePair<IAttribute, IAttributeValueChangedHandler>>();
+        private readonly List<KeyValuePair<IAttribute, IAttributeValueChangedHandler>> subscriptions = new List<KeyValuePair<IAttribute, IAttributeValueChangedHandler>>();
 
         public PSPropertyModel PSBackColor { get; set; } = new PSPropertyModel();
         public PSPropertyModel PSVisible { get; set; } = new PSPropertyModel();
@@ -189,8 +189,8 @@ namespace ExtGUILibrary.Panels
         {
             psGrid1.Rows.Clear();
             psGrid1.Columns.Clear();
-            foreach (var h in headerHandlers) h.Key.ValueChanged -= h.Value;
-            headerHandlers.Clear();
+            foreach (var h in subscriptions) h.Key.ValueChanged -= h.Value;
+            subscriptions.Clear();
             dataSet = null;
             dataGroup = null;
             IConfiguration columns = null;
@@ -217,9 +217,9 @@ namespace ExtGUILibrary.Panels
                 psGrid1.Columns.Add(column);
                 if (label != null)
                 {
-                    IAttributeValueChangedHandler handler = (sender, attribute) => SetHeader(column, attribute.AsString());
+                    IAttributeValueChangedHandler handler = (sender, attribute) => Post(() => column.HeaderText = attribute.AsString());
                     label.ValueChanged += handler;
-                    headerHandlers.Add(new KeyValuePair<IAttribute, IAttributeValueChangedHandler>(label, handler));
+                    subscriptions.Add(new KeyValuePair<IAttribute, IAttributeValueChangedHandler>(label, handler));
                 }
             }
 
@@ -252,17 +252,32 @@ namespace ExtGUILibrary.Panels
                     row.Cells[column.Index].Tag = attribute;
                     row.Cells[column.Index].Value = attributeId == "" ? p.Id : attribute == null ? "" : attribute.AsString();
                     row.Cells[column.Index].ReadOnly = attribute == null;
+                    if (attribute != null)
+                    {
+                        DataGridViewCell cell = row.Cells[column.Index];
+                        IAttributeValueChangedHandler handler = (sender, a) => Post(() => cell.Value = a.AsString());
+                        attribute.ValueChanged += handler;
+                        subscriptions.Add(new KeyValuePair<IAttribute, IAttributeValueChangedHandler>(attribute, handler));
+                    }
                 }
                 psGrid1.Rows.Add(row);
             }
         }
 
-        private void SetHeader(DataGridViewColumn column, string text)
+        protected override void Dispose(bool disposing)
+        {
+            foreach (var h in subscriptions) h.Key.ValueChanged -= h.Value;
+            subscriptions.Clear();
+            base.Dispose(disposing);
+        }
+
+        /// <summary>Runs a grid update on the UI thread (attributes may change on another thread).</summary>
+        private void Post(Action update)
         {
             if (InvokeRequired)
-                BeginInvoke(new Action(() => column.HeaderText = text));
+                BeginInvoke(update);
             else
-                column.HeaderText = text;
+                update();
         }
 
         /// <summary>Raises OnBeforeStateTransition for a cell entering/leaving edit mode; true when cancelled.</summary>

@@ -129,9 +129,9 @@ namespace Tests.Grid
                 panel.SetPropertyValue("SEARCH_TEXT", "HSP");
                 Assert.Equal(false, panel.GetPropertyValue("LAST_SEARCH_SUCCESSFULL"));
 
-                Grid(form).Columns["FactoryValue"].Visible = false;
-                Grid(form).Columns["Code"].DisplayIndex = 1;
-                Assert.Equal(new[] { "ActiveConfValue", "Code" }, (string[])panel.GetPropertyValue("VISIBLE_COLUMNS_ORDER"));
+                Assert.Equal(new[] { "Code", "ActiveConfValue", "FactoryValue" }, (string[])panel.GetPropertyValue("VISIBLE_COLUMNS_ORDER"));
+                Grid(form).Columns["Code"].Visible = false;
+                Assert.Equal(new[] { "ActiveConfValue", "FactoryValue" }, (string[])panel.GetPropertyValue("VISIBLE_COLUMNS_ORDER"));
             }
         }
     }
