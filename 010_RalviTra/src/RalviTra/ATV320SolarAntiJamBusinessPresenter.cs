@@ -11,8 +11,11 @@ using PritaRia;
 using GUIDeviceLibrary.SafetyPopup;
 using DD.FM;
 using DD.FM.Architecture;
+using DD.FM.Architecture.SafetyParams;
 using DD.SysDev.Architecture;
 using DriveTransportTypes;
+using eType = RalviTra.DriveTransportTypes.eType;
+using eReadWriteParam = RalviTra.DriveTransportTypes.eReadWriteParam;
 using ParametersManager.Architecture;
 using ParametersManager.Services;
 using ParametersManager.Valorizations;
@@ -47,6 +50,8 @@ namespace RalviTra
         private IConfiguration switchingConfiguration;
         public const string IsEditingAttribuePath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#IsEditing";
         public const string InFaultAttributePath = "MDL#Environment|CFG#States|CFG#DeviceStates|PRM#InFault|ATB#value";
+        public const string MotorRunningAttributePath = "MDL#Environment|CFG#States|CFG#DeviceStates|PRM#MotorRunning|ATB#value";
+        public const string CmdPnlActiveAttributePath = "MDL#Environment|CFG#States|CFG#DeviceStates|PRM#CmdPnlActive|ATB#value";
         public const string SystemDevicePath = @"SystemDeviceModule#SystemDeviceModule.DD.SystemDevice";
         private const string ActiveTabPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#ActiveTab";
         private IAttribute activeAntiJamAttribute;
@@ -1028,6 +1033,9 @@ namespace RalviTra
                     SynchronizedAttribute.ValueChanged += SynchronizedAttributeValueChanged;
                 }
                 activeTab = systemDevicePMBrick.parameterManagerPort.GetAttribute(ActiveTabPath);
+                MotorRunningAttribute = systemDevicePMBrick.parameterManagerPort.GetAttribute(MotorRunningAttributePath);
+                CmdPnlActiveAttribute = systemDevicePMBrick.parameterManagerPort.GetAttribute(CmdPnlActiveAttributePath);
+                IsFaultAttribute = systemDevicePMBrick.parameterManagerPort.GetAttribute(InFaultAttributePath);
             }
             SetLongLabels();
             LinkDeviceParameters();
