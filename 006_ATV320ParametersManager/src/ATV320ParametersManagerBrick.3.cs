@@ -5,14 +5,12 @@ using ParametersManager.Valorizations.Implementations;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Attributes;
 using ATV320ParametersManager.Properties;
-using ATV320ParametersManager.UI;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using ArchitectureLayer.Dependency.Interface;
-using ATV320Interpreter.Interpreter;
 using ParametersManager.FunctionsDetailsTools;
 using ParametersManager.Attributes;
 using DD.SysDev.Architecture;
@@ -44,7 +42,7 @@ namespace ATV320ParametersManager
         protected virtual void Pretreatments(bool bConfLoading)
         {
             bParameterInitialisationInProgress = true; // Prevent event call while init is in progress
-            systemDevice = Kernel.ElementsProvider.GetElement<DeviceBrick>(SYSTEM_BRICK_PATH);
+            systemDevice = Kernel.ElementsProvider.GetElement<DeviceBrick>(SYSTEM_BRICK_PATH) as ISystemDevice;
             deviceModel = GetModel(_DEVICEPM_MODEL_ID);
             provider = deviceModel;
             systExtraPMPort = systemDevice.ExtraDataParametersManager;

@@ -39,7 +39,6 @@ using DD.SysDev.Services;
 using DD.SysDev.Services.Calculated;
 using DD.SM.FileSystem;
 using DD.SM.Services;
-using ATV320ParametersManager.FirmwareUpdate;
 using DD.SysDev.Services.Base;
 
 

@@ -36,15 +36,9 @@ using FDTHMI.SysDev.Interfaces;
 using HMI.SysDev.ParametersManager;
 using FDTHMI.Parameters.Enumerations;
 using ParameterQualifier.SysDev.Interfaces;
-using ATV320ParametersManager.Interfaces;
-using ATV320ParametersManager.ComplexDataModels;
 using HMI.Bricks.SysDevExtraData;
-using ATV320ParametersManager.FixedCodeModule;
 using ATV320Interpreter;
 using UIFDTHelper;
-using ATV320ParametersManager.Common;
-using ATV320ParametersManager.Sections;
-using ATV320ParametersManager.GlobalParameters;
 using OMEParametersManager;
 using ATV320FunctionsTools;
 

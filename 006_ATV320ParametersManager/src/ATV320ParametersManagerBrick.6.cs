@@ -686,26 +686,26 @@ namespace ATV320ParametersManager
             //to set brh [0-2] bits
             if (BRHBits.Contains(sMnemo)) return 0;
             int retValue;
-            // For bit types, and for enum-like types whose attribute is not enum or mixed, val
+            // For unknown types, and for enum-like types whose attribute is not enum or mixed, val
             // stays a bare object. Its text is not numeric, so TryParse fails and 0 is returned.
             object val = new object();
             switch (eParamType)
             {
-                case Parameter.enumType.Type_INT:
-                case Parameter.enumType.Type_REGISTER:
+                case Parameter.enumType.NUMERICAL_TYPE:
+                case Parameter.enumType.REGISTER_TYPE:
                     val = attribute.AsObject();
                     break;
 
-                case Parameter.enumType.Type_ENUM:
-                case Parameter.enumType.Type_MIXED:
-                case Parameter.enumType.Type_INDEX:
+                case Parameter.enumType.LIST_TYPE:
+                case Parameter.enumType.MIXED_TYPE:
+                case Parameter.enumType.MULTIPLE_LIST_TYPE:
                     if (attribute.DataType is AbstractEnumType || attribute.DataType is AbstractMixedType)
                     {
                         val = attribute.AsObject();
                     }
                     break;
 
-                case Parameter.enumType.Type_BIT:
+                case Parameter.enumType.UNKNOWN_TYPE:
                     break;
             }
 
@@ -725,7 +725,7 @@ namespace ATV320ParametersManager
             bool mixedTypeParameter = false;
             // ActiveGP and its interpreter must be set. Unlike IsParameterSigned, there is no null
             // check here.
-            if (this.ActiveGP.ps3Interpreter.getParameterType(sMnemo) == Parameter.enumType.Type_MIXED)
+            if (this.ActiveGP.ps3Interpreter.getParameterType(sMnemo) == Parameter.enumType.MIXED_TYPE)
             {
                 mixedTypeParameter = true;
             }
@@ -774,25 +774,28 @@ namespace ATV320ParametersManager
 
             switch (gp.ps3Interpreter.getParameterType(sMnemo))
             {
-                case Parameter.enumType.Type_INT: // For all other elements
+                case Parameter.enumType.NUMERICAL_TYPE: // For all other elements
                     this.UpdateSimpleParameterAttributes(sender, sMnemo, gp);
                     break;
 
-                case Parameter.enumType.Type_ENUM:
-                case Parameter.enumType.Type_INDEX:
+                case Parameter.enumType.LIST_TYPE:
                     this.UpdateEnumerateParameterAttributes(sender, sMnemo, gp);
                     break;
 
-                case Parameter.enumType.Type_REGISTER:
+                case Parameter.enumType.REGISTER_TYPE:
                     this.UpdateRegisterParameterAttribute(sender, sMnemo, gp);
                     break;
 
-                case Parameter.enumType.Type_MIXED:
+                case Parameter.enumType.MIXED_TYPE:
                     this.UpdateMixedParameterAttributes(sender, sMnemo, gp);
                     break;
 
-                // Bit parameters have no attributes to update by type.
-                case Parameter.enumType.Type_BIT:
+                case Parameter.enumType.MULTIPLE_LIST_TYPE:
+                    this.UpdateMultiListParameterAttribute(sender, sMnemo, gp);
+                    break;
+
+                // Unknown parameters have no attributes to update by type.
+                case Parameter.enumType.UNKNOWN_TYPE:
                     break;
             }
 
@@ -816,7 +819,7 @@ namespace ATV320ParametersManager
                     // the user factory value attribute.
                     modelCopier.Reset();
                     modelCopier.AddAttributeToCopy("FactoryValue", _ATTRIBUTE_USERFSVALUE);
-                    if (this.deviceModel.GetConfiguration(ATV320ParametersManagerBrick._DEVICE_CONFIG[0]) != null)
+                    if (this.deviceModel.GetConfiguration(_DEVICE_CONFIG[0]) != null)
                     {
                         modelCopier.CopyParameter(gp.dicoParamByMnemo[sMnemo], gp.dicoParamByMnemo[sMnemo]);
                     }
@@ -826,7 +829,7 @@ namespace ATV320ParametersManager
             }
 
             //For BRH bits(0-2) it will automatically change the value to newly selected value to display 
-            if (sMnemo == this.BrhParameter && gp.dicoParamByMnemo.TryGetValue(sMnemo, out paramBRHBit))
+            if (sMnemo == BrhParameter && gp.dicoParamByMnemo.TryGetValue(sMnemo, out paramBRHBit))
             {
                 UpdateBRHBits(sMnemo, gp, paramBRHBit);
             }
@@ -842,7 +845,7 @@ namespace ATV320ParametersManager
         /// <param name="parameter">The parameter which is modified.</param>
         private void UpdateBRHBits(string sMnemo, ATV320ParametersManagerBrick.struct_GP gp, IParameter parameter)
         {
-            if (sMnemo == this.BrhParameter)
+            if (sMnemo == BrhParameter)
             {
                 IParameter paramBRHBits = null;
                 // Get value of parameter in binary
@@ -851,7 +854,7 @@ namespace ATV320ParametersManager
                         parameter.GetAttribute(ATV320ParametersManagerBrick._ATTRIBUTE_VALUE).AsString()), 2).PadLeft(16,
                         '0').ToCharArray();
                 Array.Reverse(brhValInBinary);
-                string sMnemoBits = this.BrhParameter;
+                string sMnemoBits = BrhParameter;
 
                 // Bit parameters are named BrhParameter followed by 0, 1 or 2. A missing bit
                 // parameter is skipped.

@@ -1,0 +1,30 @@
+// Stand-in for the host's parameter-model engine: namespaces the parts import that hold nothing they use.
+// A namespace without a type does not reach the compiled assembly, so each holds an internal marker class.
+namespace ParametersManager.Valorizations.DataTypes { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Attributes.Structured { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Attributes.Structured.Table { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Attributes.Events { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Attributes.Expression { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Attributes.Regex { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Attributes.Select { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Attributes.UcMinMaxManager { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Parameters.Enum { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Parameters.Structured { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Parameters.Structured.Table { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Services { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Commands { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Extensions { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Extensions.Expression { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Indexed { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Element { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Utilities { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Implementations { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Collections { internal static class NamespaceMarker { } }
+namespace ParametersManager.Valorizations.Properties { internal static class NamespaceMarker { } }
+namespace ParametersManager.FunctionsDetailsTools { internal static class NamespaceMarker { } }
+namespace ParametersManager.Attributes { internal static class NamespaceMarker { } }
+namespace ParametersManager.Services.Calculated { internal static class NamespaceMarker { } }
+namespace ParametersManager.Services.Conny { internal static class NamespaceMarker { } }
+namespace ParametersManager.Interfaces { internal static class NamespaceMarker { } }
+namespace ParametersManager.Architecture.Configurations.Definition { internal static class NamespaceMarker { } }
+namespace ParametersManager.Architecture.Settings { internal static class NamespaceMarker { } }
