@@ -37,9 +37,16 @@ namespace Host
             new[] { "SetTopoBookOrCompact", "ATV320SystemServices.src.Loader.SetTopoBookOrCompact, ATV320SystemServices" },
         };
 
+        /// <summary>
+        /// The drive's services read its DeviceParameters model when they are made: when the
+        /// checksum refused the drive's models the frame goes on without them.
+        /// </summary>
         public static void Register(HostSetup host)
         {
-            foreach (string service in DriveDeviceServices) AddDeviceService(host.Drive, service);
+            if (host.DriveModelsRefusal == null)
+                foreach (string service in DriveDeviceServices) AddDeviceService(host.Drive, service);
+            else
+                Console.WriteLine("[Drive services] not made without the drive's models: " + string.Join(", ", DriveDeviceServices));
             foreach (string service in SystemDeviceServices) AddDeviceService(host.SystemDevice, service);
             foreach (string[] dialogBox in DialogBoxes)
             {
