@@ -77,7 +77,7 @@ namespace Host
             AddParametersManager(FunctionModulePMId, new ParametersManagerBrick(), "data/DriveFunctions.xml");
 
             ParametersManagerBrick topology = AddParametersManager(SystemDevicePMId, new ParametersManagerBrick(), "data/Topology.xml");
-            ParametersManagerBrick environment = AddParametersManager(SystemExtraDataPMId, new ParametersManagerBrick(), "data/Environment.xml");
+            ParametersManagerBrick environment = AddParametersManager(SystemExtraDataPMId, new ParametersManagerBrick(), "data/Environment.xml", "data/ExtraDataPM.xml");
             SystemDevice = new SystemDeviceBrick
             {
                 ParametersManager = topology.parameterManagerPort,

@@ -122,8 +122,10 @@ static int has_label(const param_t *p, int v)
 
 static void add_modified(pam_t *pam, const char *m)
 {
-    size_t l = strlen(pam->modified);
-    if (l + strlen(m) + 2 < sizeof pam->modified)
+    size_t l = strlen(pam->modified), n = strlen(m);
+    for (const char *t = pam->modified; (t = strstr(t, m)) != NULL; t += n)
+        if ((t == pam->modified || t[-1] == '|') && (t[n] == '|' || t[n] == 0)) return;   /* listed already */
+    if (l + n + 2 < sizeof pam->modified)
         snprintf(pam->modified + l, sizeof pam->modified - l, "%s%s", l ? "|" : "", m);
 }
 
@@ -204,7 +206,7 @@ int write_value(void *h, uint16_t raw, const char *m)
     }
     if (!ok) return 0;
     p->cur = v;
-    pam->modified[0] = 0;
+    if (!pam->consistency_off) pam->modified[0] = 0;
     add_modified(pam, p->mnemo);
     if (!pam->consistency_off)
         for (int i = 0; i < pam->n; i++)
@@ -225,7 +227,7 @@ int back_to_factory_settings(void *h)
 {
     pam_t *pam = h;
     if (!pam) return 0;
-    pam->modified[0] = 0;
+    if (!pam->consistency_off) pam->modified[0] = 0;
     for (int i = 0; i < pam->n; i++) {
         param_t *p = &pam->p[i];
         if (p->safety != 5 && p->cur != p->def) { p->cur = p->def; add_modified(pam, p->mnemo); }
@@ -238,6 +240,7 @@ int disable_consistency(void *h)
     pam_t *pam = h;
     if (!pam) return 0;
     pam->consistency_off = 1;
+    pam->modified[0] = 0;
     return 1;
 }
 
@@ -246,7 +249,6 @@ int enable_consistency(void *h)
     pam_t *pam = h;
     if (!pam) return 0;
     pam->consistency_off = 0;
-    pam->modified[0] = 0;
     for (int i = 0; i < pam->n; i++) {
         param_t *p = &pam->p[i];
         if (p->type != 1 && p->type != 4) continue;

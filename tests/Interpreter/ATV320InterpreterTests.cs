@@ -108,7 +108,7 @@ namespace Tests.Interpreter
             Assert.True(i.SetParameterCurrentValue("HSP", 200));            // below LSP: accepted while off
             Assert.True(i.EnableConsistency());
             Assert.False(i.ConsistencyDisabled);
-            Assert.Equal(new List<string> { "LSP" }, i.GetParametersThatHaveBeenModified());
+            Assert.Equal(new List<string> { "HSP", "LSP" }, i.GetParametersThatHaveBeenModified());
             i.UpdateModifiedParameterProperties(new List<string> { "LSP", "HSP" });
             Assert.Equal((200, 200), (i.GetParameterCurrentValue("LSP"), i.GetParameterCurrentValue("HSP")));
             Assert.False(i.SetParameterCurrentValue("HSP", 100));           // below LSP: refused while on
