@@ -8,7 +8,8 @@
  * - write_value refuses unknown mnemonics and values outside the range / list / mixed values; with
  *   consistency on, bounds naming other parameters are checked and the parameters whose range depends
  *   on the written one are listed as modified; with consistency off those bounds are not checked;
- *   enable_consistency pulls every value back into its range and lists what it changed;
+ *   what is written while consistency is off is collected; enable_consistency then pulls every value
+ *   back into its range and lists all that changed since it was turned off;
  * - back_to_factory_settings restores the defaults of every parameter but the identification ones
  *   (safety type 5).
  * Values cross as 16-bit words; signed parameters as their two's-complement pattern.
