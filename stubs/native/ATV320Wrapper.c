@@ -8,7 +8,8 @@
  * - write_value refuses unknown mnemonics and values outside the range / list / mixed values; with
  *   consistency on, bounds naming other parameters are checked and the parameters whose range depends
  *   on the written one are listed as modified; with consistency off those bounds are not checked;
- *   enable_consistency pulls every value back into its range and lists what it changed;
+ *   what is written while consistency is off is collected; enable_consistency then pulls every value
+ *   back into its range and lists all that changed since it was turned off;
  * - back_to_factory_settings restores the defaults of every parameter but the identification ones
  *   (safety type 5).
  * Values cross as 16-bit words; signed parameters as their two's-complement pattern.
@@ -122,8 +123,10 @@ static int has_label(const param_t *p, int v)
 
 static void add_modified(pam_t *pam, const char *m)
 {
-    size_t l = strlen(pam->modified);
-    if (l + strlen(m) + 2 < sizeof pam->modified)
+    size_t l = strlen(pam->modified), n = strlen(m);
+    for (const char *t = pam->modified; (t = strstr(t, m)) != NULL; t += n)
+        if ((t == pam->modified || t[-1] == '|') && (t[n] == '|' || t[n] == 0)) return;   /* listed already */
+    if (l + n + 2 < sizeof pam->modified)
         snprintf(pam->modified + l, sizeof pam->modified - l, "%s%s", l ? "|" : "", m);
 }
 
@@ -204,7 +207,7 @@ int write_value(void *h, uint16_t raw, const char *m)
     }
     if (!ok) return 0;
     p->cur = v;
-    pam->modified[0] = 0;
+    if (!pam->consistency_off) pam->modified[0] = 0;
     add_modified(pam, p->mnemo);
     if (!pam->consistency_off)
         for (int i = 0; i < pam->n; i++)
@@ -225,7 +228,7 @@ int back_to_factory_settings(void *h)
 {
     pam_t *pam = h;
     if (!pam) return 0;
-    pam->modified[0] = 0;
+    if (!pam->consistency_off) pam->modified[0] = 0;
     for (int i = 0; i < pam->n; i++) {
         param_t *p = &pam->p[i];
         if (p->safety != 5 && p->cur != p->def) { p->cur = p->def; add_modified(pam, p->mnemo); }
@@ -238,6 +241,7 @@ int disable_consistency(void *h)
     pam_t *pam = h;
     if (!pam) return 0;
     pam->consistency_off = 1;
+    pam->modified[0] = 0;
     return 1;
 }
 
@@ -246,7 +250,6 @@ int enable_consistency(void *h)
     pam_t *pam = h;
     if (!pam) return 0;
     pam->consistency_off = 0;
-    pam->modified[0] = 0;
     for (int i = 0; i < pam->n; i++) {
         param_t *p = &pam->p[i];
         if (p->type != 1 && p->type != 4) continue;
