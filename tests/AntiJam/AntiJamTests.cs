@@ -16,6 +16,7 @@ using PritaRia;
 using RalviTra;
 using UIMessagesLibrary.UISpecificMessages;
 using Xunit;
+using EventInfo = UIMessagesLibrary.UISpecificMessages.EventInfo;
 
 namespace Tests.AntiJam
 {
