@@ -25,7 +25,7 @@ namespace Host
         {
             var columns = new ParametersManagerBrick();
             host.Kernel.ElementsProvider.AddElement(GridPanelPMId, columns);
-            columns.LoadModelsFromFiles(new[] { "data/003/DeviceGridPanel.xml" }, null);
+            columns.LoadModelsFromFiles(new[] { "data/DeviceGridPanel.xml" }, null);
         }
 
         /// <summary>The panel listing the data set (a configuration or group of DeviceParameters); it loads when shown.</summary>

@@ -41,8 +41,8 @@ namespace Tests.Grid
                 Assert.Equal("Pump", column.HeaderText);
                 Attribute(host, ConfNames + "1").ChangeFrom(null, "");
                 Assert.Equal("Conf1", column.HeaderText);
-                Attribute(host, Cnfs).ChangeFromString(null, "NO");
-                Assert.Equal("", column.HeaderText);
+                Attribute(host, Cnfs).ChangeFromString(null, "CNF2");
+                Assert.Equal("Conf2", column.HeaderText);
             }
         }
 
