@@ -15,6 +15,7 @@ using ParametersManager.Valorizations.Attributes;
 using PritaRia;
 using RalviTra;
 using UIMessagesLibrary.UISpecificMessages;
+using Tests.Brick;
 using Xunit;
 using EventInfo = UIMessagesLibrary.UISpecificMessages.EventInfo;
 
@@ -174,7 +175,7 @@ namespace Tests.AntiJam
         }
 
         [Fact]
-        public void AutotuneRunsOnTheDriveAndIsEnabledOnlyWhenTheMotorIsStopped()
+        public void AutotuneRunsOnTheDriveAndIsEnabledOnlyFromTheCommandPanel()
         {
             HostSetup host = HostSetup.Create();
             var autotune = new AutotuneManager(host.Drive);
@@ -186,7 +187,7 @@ namespace Tests.AntiJam
                 Assert.Equal(1, autotune.Runs);
                 Assert.Equal(true, events.Last(e => e.InfoId == "SetAutotuneEnabled").Value);
 
-                Attribute(host, States + "CFG#DeviceStates|PRM#MotorRunning|ATB#value").ChangeFrom(null, true);
+                Attribute(host, States + "CFG#DeviceStates|PRM#CmdPnlActive|ATB#value").ChangeFrom(null, false);
                 Panel(form).ExecuteAutotune();
                 Assert.Equal(false, events.Last(e => e.InfoId == "SetAutotuneEnabled").Value);
             }
@@ -195,7 +196,7 @@ namespace Tests.AntiJam
         [Fact]
         public void A16BitValueIsWrittenDirectlyToTheDriveOnlyWhenOnline()
         {
-            HostSetup host = HostSetup.Create();
+            HostSetup host = BrickBehindChecksum.Start();
             using (Form form = Open(host))
             {
                 Assert.Null(Action(form, "UpdateValueToDrive", new object[] { "9001", "1234" }));
@@ -238,7 +239,7 @@ namespace Tests.AntiJam
         [Fact]
         public void ASynchronisationChangeTellsTheScreenWhetherActionButtonsShow()
         {
-            HostSetup host = HostSetup.Create();
+            HostSetup host = BrickBehindChecksum.Start();
             using (Form form = Open(host))
             {
                 List<EventInfo> events = RecordEvents(form);
