@@ -36,13 +36,6 @@ namespace Host
         private static readonly string[] DriveDeviceServices =
         {
             "ATV320DriveV1DeviceServices.Common.ATV320GetFunctionsIdToHideOrShow, ATV320DriveV1DeviceServices",
-            // 007: ATV320ProtectionRelock, TransferRightService join here.
-        };
-
-        /// <summary>Services of the system device: service class, assembly.</summary>
-        private static readonly string[] SystemDeviceServices =
-        {
-            // 011: CheckCompatibilityData, GetCompatibilityData join here.
         };
 
         public Kernel Kernel { get; private set; }
@@ -73,7 +66,6 @@ namespace Host
 
             Functions = new FunctionsManagerBrick();
             Kernel.ElementsProvider.AddElement(FunctionsManagerId, Functions);
-            // Dialog boxes of 007/011 are registered here: Functions.RegisterDialogBox(panelId, (border, data) => ...).
             AddParametersManager(FunctionModulePMId, new ParametersManagerBrick(), "data/DriveFunctions.xml");
 
             ParametersManagerBrick topology = AddParametersManager(SystemDevicePMId, new ParametersManagerBrick(), "data/Topology.xml");
@@ -117,7 +109,7 @@ namespace Host
             Kernel.ElementsProvider.AddElement(FileEncoderId, FileEncoder);
 
             foreach (string service in DriveDeviceServices) AddDeviceService(Drive, service);
-            foreach (string service in SystemDeviceServices) AddDeviceService(SystemDevice, service);
+            ProtectionAndSystemSetup.Register(this);
 
             if (DriveModelsRefusal == null) SystemDevice.ApplyTopology(false);
         }
@@ -130,7 +122,7 @@ namespace Host
         }
 
         /// <summary>Creates a service from its type name with its owner device and registers it on the device.</summary>
-        private static void AddDeviceService(DeviceBrick owner, string typeName)
+        internal static void AddDeviceService(DeviceBrick owner, string typeName)
         {
             Type type = Type.GetType(typeName, true);
             var service = (SynchronousService)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { owner }, null);

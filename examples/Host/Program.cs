@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Windows.Forms;
 using ArchitectureLayer.Services;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Files;
@@ -17,6 +18,7 @@ namespace Host
     ///   set &lt;path&gt; &lt;value&gt;          change an attribute from its text
     ///   encode &lt;path&gt;...            encode a file content of these attributes with the file encoder (bytes in hex)
     ///   decode &lt;hex&gt; &lt;path&gt;...      ask the file encoder whether the data fits the file content; if so write it in
+    ///   show &lt;panel or dialog id&gt; [args]   open a panel (ATV320DriveV1GridPanel [dataSet], AntiJam) or a dialog box in a window
     /// </summary>
     public static class Program
     {
@@ -25,7 +27,7 @@ namespace Host
         {
             if (args.Length == 0)
             {
-                Console.WriteLine("usage: Host.exe <verb> [args] [-- <verb> [args]]...  verbs: service, get, set, encode, decode");
+                Console.WriteLine("usage: Host.exe <verb> [args] [-- <verb> [args]]...  verbs: service, get, set, encode, decode, show");
                 return 1;
             }
             HostSetup host = HostSetup.Create();
@@ -67,6 +69,13 @@ namespace Host
                     IFileContent content = Content(host, a);
                     if (content == null) return false;
                     Console.WriteLine("encoded: " + ToHex(host.FileEncoder.EncodeContent(content)));
+                    return true;
+                case "show":
+                    if (a.Length < 1) break;
+                    Form window = a[0] == GridPanelSetup.PanelId ? GridPanelSetup.CreateWindow(host, a.Length > 1 ? a[1] : "RAM")
+                        : a[0] == AntiJamSetup.PanelId ? AntiJamSetup.CreateWindow(host) : null;
+                    if (window != null) { Application.Run(window); return true; }
+                    Console.WriteLine(a[0] + " -> " + Format(host.Functions.DisplayComplexDialogBox(a[0], ProtectionAndSystemSetup.DialogData(host, a[0], a.Skip(1).ToArray()))));
                     return true;
                 case "decode":
                     if (a.Length < 2) break;

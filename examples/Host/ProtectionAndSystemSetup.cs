@@ -44,10 +44,10 @@ namespace Host
         public static void Register(HostSetup host)
         {
             if (host.DriveModelsRefusal == null)
-                foreach (string service in DriveDeviceServices) AddDeviceService(host.Drive, service);
+                foreach (string service in DriveDeviceServices) HostSetup.AddDeviceService(host.Drive, service);
             else
                 Console.WriteLine("[Drive services] not made without the drive's models: " + string.Join(", ", DriveDeviceServices));
-            foreach (string service in SystemDeviceServices) AddDeviceService(host.SystemDevice, service);
+            foreach (string service in SystemDeviceServices) HostSetup.AddDeviceService(host.SystemDevice, service);
             foreach (string[] dialogBox in DialogBoxes)
             {
                 string panelId = dialogBox[0];
@@ -78,11 +78,5 @@ namespace Host
             return args;
         }
 
-        private static void AddDeviceService(DeviceBrick owner, string typeName)
-        {
-            Type type = Type.GetType(typeName, true);
-            var service = (SynchronousService)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { owner }, null);
-            owner.AddSynchronousDeviceService(service);
-        }
     }
 }
