@@ -321,7 +321,7 @@ namespace ATV320ParametersManager
 
         private void mptsRAMValueAttribute_ValueChanged(object sender, IAttribute attribute)
         {
-            if(mptsRAMValueAttribute != null)
+            if(MPTSValueAttribute != null)
             {
                 // Mirrors the RAM MPTS value into MPTSValueAttribute as a string.
                 MPTSValueAttribute.ChangeFromString(this, mptsRAMValueAttribute.AsString());

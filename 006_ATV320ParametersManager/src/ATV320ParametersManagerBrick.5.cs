@@ -690,7 +690,7 @@ namespace ATV320ParametersManager
                             if (gp.dicoParamByMnemo.TryGetValue(refParam + i, out relatedParam))
                             {
                                 IExtendedAttribute paramValue = relatedParam.GetAttribute(_ATTRIBUTE_VALUE);
-                                if (value != null)
+                                if (paramValue != null)
                                 {
                                     // Any bit parameter value other than exactly "1" counts as 0.
                                     char bit = (paramValue.AsString() == "1") ? '1' : '0';

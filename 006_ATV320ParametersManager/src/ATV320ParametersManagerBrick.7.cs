@@ -583,7 +583,7 @@ namespace ATV320ParametersManager
                 }
                 if (userLevelAtt != null)
                 {
-                    userLevelAtt.ValueChanged -= OnAccessManageValueChanged;
+                    userLevelAtt.ValueChanged -= OnUserModeValueChanged;
                 }
                 if (ap25Attribute != null)
                 {

@@ -365,6 +365,7 @@ namespace ParametersManager.Architecture
         private static ModelGroup ReadGroup(XmlElement element, ParametersModel model, List<Action> references)
         {
             var group = new ModelGroup(element.GetAttribute("id"));
+            model.DeclareGroup(group);
             foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
             {
                 switch (child.LocalName)

@@ -221,8 +221,9 @@ namespace ParametersManager.Valorizations.Attributes
 
         public string GetCodeValueFromDisplayedValue(string displayedValue)
         {
+            // the code is the item's text value ("NO", "LI1"), as the brick compares it
             EnumItem item = Items.FindByText(displayedValue);
-            return item != null ? item.Code.ToString(CultureInfo.InvariantCulture) : displayedValue;
+            return item != null ? item.Value : displayedValue;
         }
     }
 }

@@ -99,7 +99,7 @@ namespace ParametersManager.Valorizations.Model
         /// <summary>The configuration of that id: a top-level one, else the first descendant.</summary>
         IConfiguration GetConfiguration(string id);
         IList<IConfiguration> GetConfigurations();
-        /// <summary>The group of that id: a top-level one, else the first descendant.</summary>
+        /// <summary>The group of that id: a top-level one, else the first descendant, else one read but detached since.</summary>
         IGroup GetGroup(string id);
         IList<IGroup> GetGroups();
         ModelDescriptor Descriptor { get; }
@@ -124,6 +124,10 @@ namespace ParametersManager.Valorizations.Model
         public void AddConfiguration(ModelConfiguration configuration) { configuration.Parent = this; configurations.Add(configuration); }
         public void AddGroup(ModelGroup group) { group.Parent = this; groups.Add(group); }
 
+        /// <summary>Every group read, so that GetGroup still finds one detached with RemoveSubGroup.</summary>
+        private readonly Dictionary<string, IGroup> declaredGroups = new Dictionary<string, IGroup>();
+        public void DeclareGroup(ModelGroup group) { if (!declaredGroups.ContainsKey(group.Id)) declaredGroups.Add(group.Id, group); }
+
         public IConfiguration GetConfiguration(string id)
         {
             return configurations.FirstOrDefault(c => c.Id == id) ?? configurations.Select(c => ((ModelConfiguration)c).FindDescendant(id)).FirstOrDefault(c => c != null);
@@ -133,7 +137,9 @@ namespace ParametersManager.Valorizations.Model
 
         public IGroup GetGroup(string id)
         {
-            return groups.FirstOrDefault(g => g.Id == id) ?? groups.Select(g => ((ModelGroup)g).Find(id)).FirstOrDefault(g => g != null);
+            IGroup declared;
+            return groups.FirstOrDefault(g => g.Id == id) ?? groups.Select(g => ((ModelGroup)g).Find(id)).FirstOrDefault(g => g != null)
+                ?? (declaredGroups.TryGetValue(id ?? "", out declared) ? declared : null);
         }
 
         public IList<IGroup> GetGroups() { return groups.ToList(); }

@@ -161,7 +161,7 @@ namespace Tests.AntiJam
             {
                 var info = new SketchViewSetControlInfo { ParameterCode = "CHA1", Value = "LI2" };
                 string code = (string)Action(form, "GetCodeOfEnumeration", info);
-                Assert.Equal("130", code);
+                Assert.Equal("LI2", code);
                 info.Value = code;
                 Assert.Equal("LI2", Action(form, "GetDisplayedValueOfCode", info));
             }

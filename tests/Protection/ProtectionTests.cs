@@ -1,12 +1,9 @@
-using System.Collections.Generic;
 using System.Windows.Forms;
-using ATV320ParametersManager;
 using ATV320Protection;
 using GUILibraryInterfaces.DialogBox;
 using Host;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.Valorizations.Parameters;
-using Tests.Support;
+using Tests.Brick;
 using Tests.SystemServices;
 using Xunit;
 
@@ -19,21 +16,6 @@ namespace Tests.Protection
         private const string Ram = "MDL#DeviceParameters|CFG#RAM|PRM#";
         private const string ProtectionLevel = "MDL#DeviceParameters|CFG#DeviceProtection|PRM#DeviceProtectionPrm|ATB#Value";
 
-        /// <summary>The start behind the checksum: the drive's RAM and RAM_TMP interpreters started past the check.</summary>
-        private static HostSetup BehindChecksum()
-        {
-            return HostSetup.Create(drive =>
-            {
-                foreach (string configuration in new[] { "RAM", "RAM_TMP" })
-                    drive.DicoGpByConfId[configuration] = new ATV320ParametersManagerBrick.struct_GP
-                    {
-                        ps3Interpreter = InterpreterBehindChecksum.Start(drive.Kernel),
-                        dicoParamMnemoByAttValue = new Dictionary<IAttribute, string>(),
-                        dicoParamByMnemo = new Dictionary<string, IParameter>()
-                    };
-            });
-        }
-
         private static uint Address(HostSetup host, string mnemo)
         {
             return ushort.Parse(((IAttribute)host.GetElement(Ram + mnemo + "|ATB#mbAddress")).AsString());
@@ -45,7 +27,7 @@ namespace Tests.Protection
         [InlineData("Level2", "COD2", "COD")]
         public void Relock_writes_code_1_at_the_level_then_CMI(string level, string written, string untouched)
         {
-            HostSetup host = BehindChecksum();
+            HostSetup host = BrickBehindChecksum.Start();
             ((IAttribute)host.GetElement(ProtectionLevel)).ChangeFromString(null, level);
 
             Assert.Equal(new object[] { true }, host.ExecuteService("ATV320ProtectionRelock"));
@@ -57,7 +39,7 @@ namespace Tests.Protection
         [Fact]
         public void Relock_reports_false_when_the_drive_does_not_answer()
         {
-            HostSetup host = BehindChecksum();
+            HostSetup host = BrickBehindChecksum.Start();
             host.DriveLink.Reachable = false;
             Assert.Equal(new object[] { false }, host.ExecuteService("ATV320ProtectionRelock"));
         }
@@ -73,7 +55,7 @@ namespace Tests.Protection
         [InlineData("COD", (ushort)0, "TransferRightWhenPasswordNotDefinedDialogBox", false)]
         public void TransferRightService_reads_shows_and_writes_the_rights(string codeParameter, ushort code, string panelId, bool ok)
         {
-            HostSetup host = BehindChecksum();
+            HostSetup host = BrickBehindChecksum.Start();
             host.DriveLink.Write(Address(host, codeParameter), code);
             host.DriveLink.Write(Address(host, "ULR"), 1);
             host.DriveLink.Write(Address(host, "DLR"), 2);
