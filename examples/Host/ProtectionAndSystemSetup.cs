@@ -37,16 +37,10 @@ namespace Host
             new[] { "SetTopoBookOrCompact", "ATV320SystemServices.src.Loader.SetTopoBookOrCompact, ATV320SystemServices" },
         };
 
-        /// <summary>
-        /// The drive's services read its DeviceParameters model when they are made: when the
-        /// checksum refused the drive's models the frame goes on without them.
-        /// </summary>
+        /// <summary>The services of 007 and 011 on their devices and the dialog boxes in the functions manager.</summary>
         public static void Register(HostSetup host)
         {
-            if (host.DriveModelsRefusal == null)
-                foreach (string service in DriveDeviceServices) HostSetup.AddDeviceService(host.Drive, service);
-            else
-                Console.WriteLine("[Drive services] not made without the drive's models: " + string.Join(", ", DriveDeviceServices));
+            foreach (string service in DriveDeviceServices) HostSetup.AddDeviceService(host.Drive, service);
             foreach (string service in SystemDeviceServices) HostSetup.AddDeviceService(host.SystemDevice, service);
             foreach (string[] dialogBox in DialogBoxes)
             {
