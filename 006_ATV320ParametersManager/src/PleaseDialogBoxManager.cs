@@ -28,30 +28,22 @@ namespace ATV320FunctionsTools
             {
                 if (uiThread != null)
                     return;
-                ManualResetEvent shown = new ManualResetEvent(false);
+                using (ManualResetEvent shown = new ManualResetEvent(false))
                 {
                     uiThread = new Thread(() =>
                     {
-                        try
-                        {
-                            Form form = new Form();
-                            form.Text = owner != null && !string.IsNullOrEmpty(owner.Id) ? owner.Id : "ATV320";
-                            form.FormBorderStyle = FormBorderStyle.FixedDialog;
-                            form.ControlBox = false;
-                            form.ShowInTaskbar = false;
-                            form.TopMost = true;
-                            form.StartPosition = FormStartPosition.CenterScreen;
-                            form.ClientSize = new Size(260, 60);
-                            form.Controls.Add(new Label { Text = "Please wait...", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
-                            form.Shown += (s, e) => shown.Set();
-                            waitForm = form;
-                            Application.Run(form);
-                        }
-                        catch
-                        {
-                            // No display: the job goes on without the box.
-                            shown.Set();
-                        }
+                        Form form = new Form();
+                        form.Text = owner != null && !string.IsNullOrEmpty(owner.Id) ? owner.Id : "ATV320";
+                        form.FormBorderStyle = FormBorderStyle.FixedDialog;
+                        form.ControlBox = false;
+                        form.ShowInTaskbar = false;
+                        form.TopMost = true;
+                        form.StartPosition = FormStartPosition.CenterScreen;
+                        form.ClientSize = new Size(260, 60);
+                        form.Controls.Add(new Label { Text = "Please wait...", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
+                        form.HandleCreated += (s, e) => shown.Set();
+                        waitForm = form;
+                        Application.Run(form);
                     });
                     uiThread.IsBackground = true;
                     uiThread.SetApartmentState(ApartmentState.STA);

@@ -35,11 +35,6 @@ namespace ArchitectureLayer.Services
 
         public string Id { get; }
 
-        public IServiceOwner Owner
-        {
-            get { return owner; }
-        }
-
         public object[] Execute(params object[] arguments)
         {
             BeforeExecute(arguments);
@@ -57,10 +52,7 @@ namespace ArchitectureLayer.Services
         protected FunctionService(string serviceId, string functionModelId, IArchitectureElement serviceOwner)
             : base(serviceId, (IServiceOwner)serviceOwner)
         {
-            FunctionModelId = functionModelId;
         }
-
-        public string FunctionModelId { get; }
 
         protected abstract bool ExecuteFunction();
 

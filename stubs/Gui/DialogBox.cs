@@ -47,8 +47,6 @@ namespace GUILibraryInterfaces.DialogBox
         /// <summary>The array handed back to the caller of the frame's display.</summary>
         public object Result { get; set; }
 
-        public object[] UserData { get; private set; }
-
         public PSPropertyModel PSBackColor { get; private set; }
         public PSPropertyModel PSVisible { get; private set; }
         public PSPropertyModel PSWidgetIdentifer { get; private set; }
@@ -65,7 +63,6 @@ namespace GUILibraryInterfaces.DialogBox
 
         public virtual void SetUserData(params object[] userData)
         {
-            UserData = userData;
         }
 
         /// <summary>True when the dialog box may close on its OK button.</summary>

@@ -25,7 +25,6 @@ namespace GUIDeviceLibrary.SafetyPopup
             StatementOfHazard = statementOfHazard;
             StatementOfAvoidance = statementOfAvoidance;
             StatementOfConsequence = statementOfConsequence;
-            AdditionalText = additionalText;
         }
 
         public eSafetyType SafetyType { get; }
@@ -34,7 +33,6 @@ namespace GUIDeviceLibrary.SafetyPopup
         public string StatementOfHazard { get; }
         public string StatementOfAvoidance { get; }
         public string StatementOfConsequence { get; }
-        public string AdditionalText { get; }
     }
 
     /// <summary>Modal popup over one safety parameter: its category title and statements, OK (and Cancel).</summary>

@@ -227,8 +227,6 @@ namespace ParametersManager.Architecture
 
         public IModel GetModel(string modelId) { return models.FirstOrDefault(m => m.Id == modelId); }
 
-        public IList<IModel> GetModels() { return models.Cast<IModel>().ToList(); }
-
         /// <summary>The element at a path "MDL#model|CFG#…|PRM#…|ATB#…|PPT#…" (or "…|GRP#…"), null when absent.</summary>
         public IElement GetElement(string path)
         {

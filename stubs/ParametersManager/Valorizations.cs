@@ -101,7 +101,6 @@ namespace ParametersManager.Valorizations.Model
         IList<IConfiguration> GetConfigurations();
         /// <summary>The group of that id: a top-level one, else the first descendant, else one read but detached since.</summary>
         IGroup GetGroup(string id);
-        IList<IGroup> GetGroups();
         ModelDescriptor Descriptor { get; }
         /// <summary>An element by its path ("MDL#…|…").</summary>
         IElement GetElement(string path);
@@ -141,8 +140,6 @@ namespace ParametersManager.Valorizations.Model
             return groups.FirstOrDefault(g => g.Id == id) ?? groups.Select(g => ((ModelGroup)g).Find(id)).FirstOrDefault(g => g != null)
                 ?? (declaredGroups.TryGetValue(id ?? "", out declared) ? declared : null);
         }
-
-        public IList<IGroup> GetGroups() { return groups.ToList(); }
 
         public IElement GetElement(string path) { return PathResolver.Resolve(this, path); }
     }

@@ -38,8 +38,6 @@ typedef struct {
     int n, cap;
     int consistency_off;
     char modified[4096];             /* "|" separated mnemonics changed by the last write */
-    uint16_t ident[9];
-    char product[64];
     int16_t list_buf[MAXLAB];
 } pam_t;
 
@@ -187,8 +185,7 @@ void set_NCV_VCAL(void *h, uint16_t ncv, uint16_t vcal, uint16_t spn, uint16_t s
     static const char *names[9] = { "NCV", "VCAL", "SPN", "SFE1", "SFE2", "SFE3", "SFE4", "PWVU", "C1CT" };
     uint16_t v[9] = { ncv, vcal, spn, sfe1, sfe2, sfe3, sfe4, pwvu, c1ct };
     if (!pam) return;
-    for (int i = 0; i < 9; i++) { pam->ident[i] = v[i]; store(pam, names[i], v[i]); }
-    snprintf(pam->product, sizeof pam->product, "%s", product ? product : "");
+    for (int i = 0; i < 9; i++) store(pam, names[i], v[i]);
 }
 
 int write_value(void *h, uint16_t raw, const char *m)

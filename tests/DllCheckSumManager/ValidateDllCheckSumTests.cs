@@ -29,6 +29,7 @@ namespace Tests.DllCheckSumManager
         {
             string dir = Path.GetDirectoryName(typeof(ValidateDllCheckSum).Assembly.Location);
             string fake = Path.Combine(dir, "Ionic.Zip.dll");
+            File.Delete(fake);
             var check = new ValidateDllCheckSum();
             Assert.True(check.ValidateThirdPartyDll());
             File.WriteAllText(fake, "not the genuine library");

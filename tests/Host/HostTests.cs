@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
+using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
+using ATV320DriveV1DeviceServices.Commands;
 using ATV320DriveV1DeviceServices.Common;
+using DD.SysDev.Architecture;
 using Host;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Files;
@@ -156,6 +159,35 @@ namespace Tests.Host
             var bounded = new ParamsAddresses(new ushort[] { 10 }, new[] { p[0] }, 1);
             Assert.False(bounded.AddOneParameterIfPossible(p[1], 11));
             Assert.Equal(new ushort[] { 10 }, bounded.Addresses);
+        }
+
+        [Fact]
+        public void SafetyParameters_HoldsTheParametersOfTheDriveSafetyGroup()
+        {
+            HostSetup host = HostSetup.Create();
+
+            Assert.Equal(new[] { "SFTY" }, new SafetyParameters(host.Kernel).Parameters.Select(p => p.Id));
+        }
+
+        private class ProbeService : CommandBaseATV320Service
+        {
+            public ProbeService(IArchitectureElement owner) : base("Probe", owner) { }
+            public DeviceBrick Device { get { return DeviceBrick; } }
+            public SystemDeviceBrick System { get { return SystemDevice; } }
+            protected override object[] DoExecute(params object[] arguments) { return null; }
+        }
+
+        [Fact]
+        public void CommandBaseATV320Service_ResolvesItsDeviceAndTheParentSystemDeviceOnly()
+        {
+            HostSetup host = HostSetup.Create();
+            var onDrive = new ProbeService(host.Drive);
+            var onSystem = new ProbeService(host.SystemDevice);
+
+            Assert.Same(host.Drive, onDrive.Device);
+            Assert.Same(host.SystemDevice, onDrive.System);
+            Assert.Same(host.SystemDevice, onSystem.Device);
+            Assert.Null(onSystem.System);
         }
     }
 }

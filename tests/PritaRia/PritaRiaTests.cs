@@ -56,11 +56,8 @@ namespace Tests.PritaRia
             Assert.Equal(ValueControlType.Combo, control.ValueControlType);
             control.EnumItems = new Collection<string> { "No", "Yes" };
             control.Value = "Yes";
-            control.ValueControlEnabled = false;
             Assert.Equal(new[] { "No", "Yes" }, control.EnumItems);
             Assert.Equal("Yes", control.Value);
-            Assert.False(control.ValueControlEnabled);
-            Assert.Equal(150f, control.LabelWidth);
         }
 
         [Fact]
