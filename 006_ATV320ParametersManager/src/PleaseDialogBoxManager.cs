@@ -13,59 +13,47 @@ namespace ATV320FunctionsTools
     public class PleaseDialogBoxManager
     {
         private readonly DeviceBrick owner;
-        private readonly object sync = new object();
         private Form waitForm;
         private Thread uiThread;
 
+        /// <summary>Creates the wait box manager of a device; the box is titled with the device's id.</summary>
         public PleaseDialogBoxManager(DeviceBrick deviceBrick)
         {
             owner = deviceBrick;
         }
 
+        /// <summary>Shows the wait box on its own UI thread and returns once the box is created.</summary>
         public void LaunchWaitDialogBox()
         {
-            lock (sync)
+            using (ManualResetEvent shown = new ManualResetEvent(false))
             {
-                if (uiThread != null)
-                    return;
-                using (ManualResetEvent shown = new ManualResetEvent(false))
+                uiThread = new Thread(() =>
                 {
-                    uiThread = new Thread(() =>
-                    {
-                        Form form = new Form();
-                        form.Text = owner != null && !string.IsNullOrEmpty(owner.Id) ? owner.Id : "ATV320";
-                        form.FormBorderStyle = FormBorderStyle.FixedDialog;
-                        form.ControlBox = false;
-                        form.ShowInTaskbar = false;
-                        form.TopMost = true;
-                        form.StartPosition = FormStartPosition.CenterScreen;
-                        form.ClientSize = new Size(260, 60);
-                        form.Controls.Add(new Label { Text = "Please wait...", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
-                        form.HandleCreated += (s, e) => shown.Set();
-                        waitForm = form;
-                        Application.Run(form);
-                    });
-                    uiThread.IsBackground = true;
-                    uiThread.SetApartmentState(ApartmentState.STA);
-                    uiThread.Start();
-                    shown.WaitOne();
-                }
+                    Form form = new Form();
+                    form.Text = owner.Id;
+                    form.FormBorderStyle = FormBorderStyle.FixedDialog;
+                    form.ControlBox = false;
+                    form.ShowInTaskbar = false;
+                    form.TopMost = true;
+                    form.StartPosition = FormStartPosition.CenterScreen;
+                    form.ClientSize = new Size(260, 60);
+                    form.Controls.Add(new Label { Text = "Please wait...", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
+                    form.HandleCreated += (s, e) => shown.Set();
+                    waitForm = form;
+                    Application.Run(form);
+                });
+                uiThread.IsBackground = true;
+                uiThread.SetApartmentState(ApartmentState.STA);
+                uiThread.Start();
+                shown.WaitOne();
             }
         }
 
+        /// <summary>Closes the wait box and waits for its UI thread to end.</summary>
         public void CloseWaitDialogBox()
         {
-            lock (sync)
-            {
-                if (uiThread == null)
-                    return;
-                Form form = waitForm;
-                if (form != null && form.IsHandleCreated)
-                    form.BeginInvoke(new MethodInvoker(form.Close));
-                uiThread.Join();
-                uiThread = null;
-                waitForm = null;
-            }
+            waitForm.BeginInvoke(new MethodInvoker(waitForm.Close));
+            uiThread.Join();
         }
     }
 }

@@ -10,8 +10,6 @@ namespace ATV320Protection
     /// </summary>
     public class ATV320ProtectionManager
     {
-        private const string _CODPathAdress = "MDL#DeviceParameters|CFG#RAM|PRM#COD|ATB#mbAddress";
-        private const string _COD2PathAdress = "MDL#DeviceParameters|CFG#RAM|PRM#COD2|ATB#mbAddress";
         private const string _ULRPathAdress = "MDL#DeviceParameters|CFG#RAM|PRM#ULR|ATB#mbAddress";
         private const string _DLRPathAdress = "MDL#DeviceParameters|CFG#RAM|PRM#DLR|ATB#mbAddress";
 
@@ -36,8 +34,8 @@ namespace ATV320Protection
             this.rootDevice = (DeviceBrick)device;
 
             IParametersManagerPort parameterManager = deviceBrick.ParametersManager;
-            this.codAddress = ushort.Parse(parameterManager.GetAttribute(_CODPathAdress).AsString());
-            this.cod2Address = ushort.Parse(parameterManager.GetAttribute(_COD2PathAdress).AsString());
+            this.codAddress = ushort.Parse(parameterManager.GetAttribute(ATV320ProtectionTransferRights._CODPathAdress).AsString());
+            this.cod2Address = ushort.Parse(parameterManager.GetAttribute(ATV320ProtectionTransferRights._COD2PathAdress).AsString());
             this.ulrAddress = ushort.Parse(parameterManager.GetAttribute(_ULRPathAdress).AsString());
             this.dlrAddress = ushort.Parse(parameterManager.GetAttribute(_DLRPathAdress).AsString());
         }

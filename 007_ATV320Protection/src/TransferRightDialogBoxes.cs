@@ -19,7 +19,6 @@ namespace ATV320Protection
         private readonly Label lblDownload;
         protected readonly ComboBox cbUpload;
         protected readonly ComboBox cbDownload;
-        private TransferRights rights;
 
         protected TransferRightDialogBox(string panelId, string message)
         {
@@ -46,25 +45,16 @@ namespace ATV320Protection
 
         public override void SetUserData(params object[] userData)
         {
-            if (userData != null && userData.Length > 0)
-            {
-                this.rights = userData[0] as TransferRights;
-                if (this.rights != null)
-                {
-                    this.cbUpload.SelectedIndex = this.rights.UploadRights >= 0 && this.rights.UploadRights < this.cbUpload.Items.Count ? this.rights.UploadRights : -1;
-                    this.cbDownload.SelectedIndex = this.rights.DownloadRights >= 0 && this.rights.DownloadRights < this.cbDownload.Items.Count ? this.rights.DownloadRights : -1;
-                }
-            }
+            TransferRights rights = (TransferRights)userData[0];
+            this.cbUpload.SelectedIndex = rights.UploadRights;
+            this.cbDownload.SelectedIndex = rights.DownloadRights;
             base.SetUserData(userData);
         }
 
-        /// <summary>A list left without a choice keeps the value given.</summary>
         protected override bool ValidateDialog()
         {
-            short upload = this.cbUpload.SelectedIndex >= 0 ? (short)this.cbUpload.SelectedIndex : (this.rights != null ? this.rights.UploadRights : (short)0);
-            short download = this.cbDownload.SelectedIndex >= 0 ? (short)this.cbDownload.SelectedIndex : (this.rights != null ? this.rights.DownloadRights : (short)0);
             ((object[])Result)[0] = DialogBoxResult.OK;
-            ((object[])Result)[1] = new TransferRights(upload, download);
+            ((object[])Result)[1] = new TransferRights((short)this.cbUpload.SelectedIndex, (short)this.cbDownload.SelectedIndex);
             return base.ValidateDialog();
         }
     }

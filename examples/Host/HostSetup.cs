@@ -136,13 +136,13 @@ namespace Host
             foreach (IDeviceBrick device in SystemDevice.SubDevices.Values) yield return device;
         }
 
-        /// <summary>Runs a service as the frame does: on the device that owns it, else as an internal service.</summary>
+        /// <summary>Runs a service as the frame does: on the device that owns it; null when no device owns it.</summary>
         public object[] ExecuteService(string serviceId, params object[] arguments)
         {
             foreach (IDeviceBrick device in Devices())
                 if (device.SynchronousServiceExists(serviceId))
                     return device.ExecuteSynchronousDeviceService(serviceId, arguments);
-            return Kernel.ServicesManager.ExecuteInternalService(serviceId, arguments);
+            return null;
         }
 
         /// <summary>The element at a model path, looked up in every parameter manager.</summary>

@@ -168,24 +168,13 @@ namespace FilesManager
         void DeleteIsolatedStorageFile(string path);
     }
 
-    /// <summary>Plain files manager: the data folder is a folder on disk; an extraction copies the file to the temp folder.</summary>
+    /// <summary>Plain files manager: the data folder is a folder on disk, never an archive, so nothing is extracted.</summary>
     public class FilesManagerBrick : IFilesManager
     {
-        public string DataFolder { get; set; } = "";
-        public bool DataFolderZipped { get; set; }
+        public bool DataFolderZipped => false;
 
-        public string[] ExtractFileToIsoLatedStorage(string relativePath)
-        {
-            string source = Path.Combine(DataFolder, relativePath);
-            if (!File.Exists(source)) return new string[0];
-            string target = Path.Combine(Path.GetTempPath(), Path.GetFileName(relativePath));
-            File.Copy(source, target, true);
-            return new[] { target, target };
-        }
+        public string[] ExtractFileToIsoLatedStorage(string relativePath) => throw new NotSupportedException("The data folder is not an archive.");
 
-        public void DeleteIsolatedStorageFile(string path)
-        {
-            if (File.Exists(path)) File.Delete(path);
-        }
+        public void DeleteIsolatedStorageFile(string path) => throw new NotSupportedException("The data folder is not an archive.");
     }
 }

@@ -72,11 +72,9 @@ namespace ParametersManager.Architecture
         public ParametersManagerPort(ParametersManagerBrick provider, IArchitectureElement owner)
         {
             Provider = provider;
-            Owner = owner;
         }
 
         public ParametersManagerBrick Provider { get; private set; }
-        public IArchitectureElement Owner { get; private set; }
 
         public virtual IModel GetModel(string modelId) { return Provider.GetModel(modelId); }
         public virtual IElement GetElement(string path) { return Provider.GetElement(path); }

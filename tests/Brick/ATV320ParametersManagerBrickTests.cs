@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Brick
 {
-    /// <summary>Issue 4's jobs of the parameters-manager brick (006), run as the start joins it, behind the checksum.</summary>
+    /// <summary>The parameters-manager brick (006): configuration, models, pretreatments, edits, save and release, run as the start joins it, behind the checksum.</summary>
     public class ATV320ParametersManagerBrickTests
     {
         const string Ram = "MDL#DeviceParameters|CFG#RAM|PRM#";

@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests.Brick2
 {
     /// <summary>
-    /// Issue 5's jobs of the parameters-manager brick (006): the handlers its pieces subscribe, run by changes made
+    /// The parameters-manager brick's (006) reactions: the handlers its pieces subscribe, run by changes made
     /// through the models of the start (HostSetup), behind the checksum (Tests.Brick.BrickBehindChecksum).
     /// </summary>
     public class BrickReactionsTests

@@ -10,7 +10,6 @@ using Xunit;
 namespace Tests.Protection
 {
     /// <summary>Part 007 run as the start joins it: services on the drive device over the stand-in drive's registers.</summary>
-    [Collection("DialogBoxes")]
     public class ProtectionTests
     {
         private const string Ram = "MDL#DeviceParameters|CFG#RAM|PRM#";

@@ -1,14 +1,9 @@
 using System;
 using System.Windows.Forms;
 using GUILibraryInterfaces.DialogBox;
-using Xunit;
 
 namespace Tests.SystemServices
 {
-    /// <summary>Dialog-box tests share the frame's display hook, so they run one at a time.</summary>
-    [CollectionDefinition("DialogBoxes", DisableParallelization = true)]
-    public class DialogBoxesCollection { }
-
     /// <summary>Plays the user at a dialog box shown by the frame: acts once the box is on screen.</summary>
     public static class DialogDriver
     {

@@ -11,7 +11,6 @@ using Xunit;
 namespace Tests.SystemServices
 {
     /// <summary>Part 011 run as the start joins it: services on the system device, dialog boxes by panel id.</summary>
-    [Collection("DialogBoxes")]
     public class SystemServicesTests
     {
         private const string Identification = "MDL#Topology|CFG#System_Current|CFG#Drive_Current|PRM#Drive_Identification|ATB#Drive_";
@@ -88,13 +87,13 @@ namespace Tests.SystemServices
         /// reference with 412 Solar only, others all but Solar. Result is [true, lsft, prt].
         /// </summary>
         [Theory]
-        [InlineData("ATV320U04M3C", new string[0], "rdAtv320Compact", "rdAtv320Compact rdAtv320W", (short)2, (short)255)]
-        [InlineData("ATV320U04S6C", new[] { "rdAtv320W" }, "rdAtv320W", "rdAtv320Compact rdAtv320W", (short)2, (short)253)]
-        [InlineData("ATV320D412N4", new string[0], "rdAtv320Solar", "rdAtv320Solar", (short)2, (short)255)]
-        [InlineData("ATV320U04M2B", new string[0], "rdAtv320Book", "rdAtv320Book rdAtv320Compact rdAtv320W", (short)3, (short)255)]
-        [InlineData("ATV320U04M2B", new[] { "rdAtv320W" }, "rdAtv320W", "rdAtv320Book rdAtv320Compact rdAtv320W", (short)2, (short)253)]
-        [InlineData("ATV320U04M2B", new[] { "rdAtv320W", "rdAtv320Compact" }, "rdAtv320Compact", "rdAtv320Book rdAtv320Compact rdAtv320W", (short)2, (short)255)]
-        [InlineData("ATV320U04M2B", new[] { "rdAtv320W", "rdAtv320Book" }, "rdAtv320Book", "rdAtv320Book rdAtv320Compact rdAtv320W", (short)3, (short)255)]
+        [InlineData("DRIVE-04M3C", new string[0], "rdAtv320Compact", "rdAtv320Compact rdAtv320W", (short)2, (short)255)]
+        [InlineData("DRIVE-04S6C", new[] { "rdAtv320W" }, "rdAtv320W", "rdAtv320Compact rdAtv320W", (short)2, (short)253)]
+        [InlineData("DRIVE-412N4", new string[0], "rdAtv320Solar", "rdAtv320Solar", (short)2, (short)255)]
+        [InlineData("DRIVE-04M2B", new string[0], "rdAtv320Book", "rdAtv320Book rdAtv320Compact rdAtv320W", (short)3, (short)255)]
+        [InlineData("DRIVE-04M2B", new[] { "rdAtv320W" }, "rdAtv320W", "rdAtv320Book rdAtv320Compact rdAtv320W", (short)2, (short)253)]
+        [InlineData("DRIVE-04M2B", new[] { "rdAtv320W", "rdAtv320Compact" }, "rdAtv320Compact", "rdAtv320Book rdAtv320Compact rdAtv320W", (short)2, (short)255)]
+        [InlineData("DRIVE-04M2B", new[] { "rdAtv320W", "rdAtv320Book" }, "rdAtv320Book", "rdAtv320Book rdAtv320Compact rdAtv320W", (short)3, (short)255)]
         public void SetTopoBookOrCompact_offers_the_forms_of_the_reference(string reference, string[] choices, string checkedButton, string enabled, short lsft, short prt)
         {
             HostSetup host = HostSetup.Create();
