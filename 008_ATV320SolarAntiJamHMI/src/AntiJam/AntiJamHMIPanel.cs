@@ -46,12 +46,6 @@ namespace ATV320SolarAntiJamHMI.AntiJam
             get { return this.controls; }
         }
 
-        /// <summary>What the screen shows of each control, by control id (the map sent to the presenter).</summary>
-        public IDictionary<string, SketchViewSetControlInfo> ControlsInfo
-        {
-            get { return this.controlsInfo; }
-        }
-
         /// <summary>Creates one control per &lt;Parameter code control/&gt; of the configuration.</summary>
         public void SetConfiguration(XmlElement configuration)
         {
