@@ -36,6 +36,7 @@ namespace Host
         private static readonly string[] DriveDeviceServices =
         {
             "ATV320DriveV1DeviceServices.Common.ATV320GetFunctionsIdToHideOrShow, ATV320DriveV1DeviceServices",
+            "DD.SysDev.Services.AutotuneManager, Stubs",
         };
 
         public Kernel Kernel { get; private set; }
