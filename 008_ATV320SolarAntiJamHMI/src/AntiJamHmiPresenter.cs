@@ -58,7 +58,7 @@ namespace ATV320SolarAntiJamHMI
 
         private void SetEventInfoIdValue(string infoId, object newValue)
         {
-            // Both ids carry the same payload type; an id not listed here, or a payload of another
+            // Both control ids carry the same payload type; an id not listed here, or a payload of another
             // type, is ignored without an error.
             switch (infoId)
             {
@@ -73,6 +73,10 @@ namespace ATV320SolarAntiJamHMI
                     {
                         _antiJamHmiPanel.UpdateGatingOffStatus(gatingOffInfo);
                     }
+                    break;
+                case "SetAutotuneEnabled":
+                    if (newValue is bool)
+                        _antiJamHmiPanel.SetAutotuneEnabled((bool)newValue);
                     break;
 
             }

@@ -120,6 +120,12 @@ namespace ATV320SolarAntiJamHMI.AntiJam
             }
         }
 
+        /// <summary>Enables or disables the Autotune button as the drive's state allows.</summary>
+        public void SetAutotuneEnabled(bool enabled)
+        {
+            this.autotuneButton.Enabled = enabled;
+        }
+
         /// <summary>Runs the drive's autotune through the presenter; true when it succeeded.</summary>
         public bool ExecuteAutotune()
         {

@@ -1036,6 +1036,12 @@ namespace RalviTra
                 MotorRunningAttribute = systemDevicePMBrick.parameterManagerPort.GetAttribute(MotorRunningAttributePath);
                 CmdPnlActiveAttribute = systemDevicePMBrick.parameterManagerPort.GetAttribute(CmdPnlActiveAttributePath);
                 IsFaultAttribute = systemDevicePMBrick.parameterManagerPort.GetAttribute(InFaultAttributePath);
+                // The Autotune button follows these four states; the screen starts in the state they give.
+                HmisAttribute.ValueChanged += SetAutotuneButtonState;
+                MotorRunningAttribute.ValueChanged += SetAutotuneButtonState;
+                CmdPnlActiveAttribute.ValueChanged += SetAutotuneButtonState;
+                IsFaultAttribute.ValueChanged += SetAutotuneButtonState;
+                SetAutotuneButtonState(this, null);
             }
             SetLongLabels();
             LinkDeviceParameters();
