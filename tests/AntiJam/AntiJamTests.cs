@@ -4,10 +4,10 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using ArchitectureLayer.Services;
 using ATV320SolarAntiJamHMI;
 using ATV320SolarAntiJamHMI.AntiJam;
 using DD.FM;
+using DD.SysDev.Services;
 using GUIDeviceLibrary.SafetyPopup;
 using Host;
 using KernelInterfaces.Techno;
@@ -159,37 +159,42 @@ namespace Tests.AntiJam
             HostSetup host = HostSetup.Create();
             using (Form form = Open(host))
             {
-                var info = new SketchViewSetControlInfo { ParameterCode = "CHA1", Value = "LI2" };
-                string code = (string)Action(form, "GetCodeOfEnumeration", info);
-                Assert.Equal("LI2", code);
-                info.Value = code;
+                var info = new SketchViewSetControlInfo { ParameterCode = "CHA1", Value = "130" };
                 Assert.Equal("LI2", Action(form, "GetDisplayedValueOfCode", info));
+                info.Value = "li2";
+                Assert.Equal("LI2", Action(form, "GetCodeOfEnumeration", info));
             }
         }
 
-        private class AutotuneManager : SynchronousService
-        {
-            public int Runs;
-            public AutotuneManager(IServiceOwner owner) : base("AutotuneManager", owner) { }
-            protected override object[] DoExecute(params object[] arguments) { Runs++; return new object[] { true }; }
-        }
+        private static Button AutotuneButton(Form form) => Descendants(form).OfType<Button>().Single(b => b.Text == "Autotune");
 
         [Fact]
-        public void AutotuneRunsOnTheDriveAndIsEnabledOnlyFromTheCommandPanel()
+        public void AutotuneRunsOnTheDriveAndIsEnabledOnlyWhenTheDriveIsReadyFromTheCommandPanel()
         {
-            HostSetup host = HostSetup.Create();
-            var autotune = new AutotuneManager(host.Drive);
-            host.Drive.AddSynchronousDeviceService(autotune);
+            HostSetup host = BrickBehindChecksum.Start();
+            string device = States + "CFG#DeviceStates|PRM#";
+            Attribute(host, device + "CmdPnlActive|ATB#value").ChangeFromString(null, "False");
             using (Form form = Open(host))
             {
-                List<EventInfo> events = RecordEvents(form);
-                Assert.True(Panel(form).ExecuteAutotune());
-                Assert.Equal(1, autotune.Runs);
-                Assert.Equal(true, events.Last(e => e.InfoId == "SetAutotuneEnabled").Value);
+                Assert.False(AutotuneButton(form).Enabled);
+                foreach (string[] state in new[]
+                {
+                    new[] { device + "CmdPnlActive|ATB#value", "False", "True" },
+                    new[] { device + "MotorRunning|ATB#value", "True", "False" },
+                    new[] { device + "InFault|ATB#value", "True", "False" },
+                    new[] { Ram + "HMIS|ATB#Value", "RUN", "RDY" },
+                })
+                {
+                    Attribute(host, state[0]).ChangeFromString(null, state[1]);
+                    Assert.False(AutotuneButton(form).Enabled);
+                    Attribute(host, state[0]).ChangeFromString(null, state[2]);
+                    Assert.True(AutotuneButton(form).Enabled);
+                }
 
-                Attribute(host, States + "CFG#DeviceStates|PRM#CmdPnlActive|ATB#value").ChangeFrom(null, false);
-                Panel(form).ExecuteAutotune();
-                Assert.Equal(false, events.Last(e => e.InfoId == "SetAutotuneEnabled").Value);
+                Assert.True(Panel(form).ExecuteAutotune());
+                Assert.Equal(1, host.DriveLink.Read(AutotuneManager.TunAddress));
+                host.DriveLink.Reachable = false;
+                Assert.False(Panel(form).ExecuteAutotune());
             }
         }
 
