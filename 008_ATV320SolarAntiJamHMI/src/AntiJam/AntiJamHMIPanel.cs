@@ -46,12 +46,6 @@ namespace ATV320SolarAntiJamHMI.AntiJam
             get { return this.controls; }
         }
 
-        /// <summary>What the screen shows of each control, by control id (the map sent to the presenter).</summary>
-        public IDictionary<string, SketchViewSetControlInfo> ControlsInfo
-        {
-            get { return this.controlsInfo; }
-        }
-
         /// <summary>Creates one control per &lt;Parameter code control/&gt; of the configuration.</summary>
         public void SetConfiguration(XmlElement configuration)
         {
@@ -124,6 +118,12 @@ namespace ATV320SolarAntiJamHMI.AntiJam
             {
                 control.ValueControlEnabled = info.ValueControlEnabled;
             }
+        }
+
+        /// <summary>Enables or disables the Autotune button as the drive's state allows.</summary>
+        public void SetAutotuneEnabled(bool enabled)
+        {
+            this.autotuneButton.Enabled = enabled;
         }
 
         /// <summary>Runs the drive's autotune through the presenter; true when it succeeded.</summary>
