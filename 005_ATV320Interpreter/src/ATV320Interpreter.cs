@@ -952,9 +952,8 @@ namespace ATV320Interpreter
                             {
                                 List<string> parametersToUpdate = null;
                                 // With consistency off, the library does not recompute other
-                                // parameters, so only the written one is listed, and that list is
-                                // never applied to the cache here. With consistency on, every
-                                // parameter the write touched is refreshed from the library.
+                                // parameters, so only the written one is refreshed from the library.
+                                // With consistency on, every parameter the write touched is refreshed.
                                 if (ConsistencyDisabled)
                                 {
                                     parametersToUpdate = new List<string> { param.Mnemo };
@@ -962,8 +961,8 @@ namespace ATV320Interpreter
                                 else
                                 {
                                     parametersToUpdate = GetParametersThatHaveBeenModified();
-                                    UpdateParametersProperties(false, parametersToUpdate);
                                 }
+                                UpdateParametersProperties(false, parametersToUpdate);
 
                                 bReturn = true;
                             }

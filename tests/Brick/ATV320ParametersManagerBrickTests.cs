@@ -68,6 +68,17 @@ namespace Tests.Brick
         }
 
         [Fact]
+        public void ConsistencyOff_AWriteReachesTheInterpreterCache()
+        {
+            Assert.True(Brick.DisableConsistency());
+            Assert.True(RamAttr("ACC").ChangeFrom(this, 50));
+            Assert.Equal(50, RamInterpreter.GetParameterCurrentValue("ACC"));
+            Assert.True(RamAttr("ACC").ChangeFrom(this, 30));
+            Assert.True(Brick.EnableConsistency());
+            Assert.Equal(("30", 30), (RamAttr("ACC").AsString(), RamInterpreter.GetParameterCurrentValue("ACC")));
+        }
+
+        [Fact]
         public void FactorySettingsOkButton_ResetsInterpreterModelAndHiddenParameters()
         {
             RamAttr("ACC").ChangeFrom(this, 80);
