@@ -443,12 +443,6 @@ namespace ATV320ParametersManager
             {
                 cha2Attribute.ValueChanged += chaxAttribute_ValueChanged;
             }
-            if (frhAttribute != null)
-            {
-                // The FRH handler is attached a second time here, so each FRH change runs
-                // frhAttribute_ValueChanged twice.
-                frhAttribute.ValueChanged += frhAttribute_ValueChanged;
-            }
             if (ap25Attribute != null)
             {
                 ap25Attribute.ValueChanged += ap25Attribute_ValueChanged;

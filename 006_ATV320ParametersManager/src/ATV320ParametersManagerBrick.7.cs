@@ -632,6 +632,30 @@ namespace ATV320ParametersManager
                 {
                     cha2Attribute.ValueChanged -= chaxAttribute_ValueChanged;
                 }
+                if (currentDCInjection != null)
+                {
+                    currentDCInjection.ValueChanged -= statusAttribute_ValueChanged;
+                }
+                if (motorRunningStatus != null)
+                {
+                    motorRunningStatus.ValueChanged -= statusAttribute_ValueChanged;
+                }
+                if (editingMode != null)
+                {
+                    editingMode.ValueChanged -= editingMode_ValueChanged;
+                }
+                if (connexionAttribute != null)
+                {
+                    connexionAttribute.ValueChanged -= connexionAttribute_ValueChanged;
+                }
+                if (switchModeAtt != null)
+                {
+                    switchModeAtt.ValueChanged -= switchmodeAtt_ValueChanged;
+                }
+                if (onOkOfFSBtnAttribute != null)
+                {
+                    onOkOfFSBtnAttribute.ValueChanged -= onOkOfFSBtnAttribute_ValueChanged;
+                }
             }
 
             foreach (var tmpStruct in dicoGpByConfId.Values)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Security;
 using ATV320ParametersManager;
 using Host;
+using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
 using Xunit;
@@ -131,6 +132,40 @@ namespace Tests.Brick
             Brick.Release();
             Assert.True(Brick.Released);
             Assert.False(interpreter.DisableConsistency());                      // no instance left
+        }
+
+        [Fact]
+        public void Released_TheBrickNoLongerReactsToTheEnvironmentModelOrFrh()
+        {
+            const string Env = "MDL#Environment|CFG#States|";
+            const string Icon = "MDL#Environment|CFG#DTMSynchroBar|PRM#Right_Area|ATB#icon.Path";
+            string icon = Attr(Icon).AsString();
+            IAttribute acc = RamAttr("ACC"), frh = RamAttr("FRH"), lspReadOnly = RamAttr("LSP").GetProperty("ReadOnly");
+            RamAttr("AD01").ChangeFrom(this, 9001);                                 // ACC's Modbus address
+            RamAttr("S101").ChangeFrom(this, 100);
+            RamAttr("CHA1").ChangeFrom(this, "LI1");                                // set 1 once synchronised
+            Brick.Release();
+
+            Attr(Env + "CFG#ApplicativeStates|PRM#Synchronized|ATB#value").ChangeFrom(this, "YES");
+            frh.ChangeFrom(this, 10);
+            Attr(Env + "CFG#DeviceStates|PRM#CurrentInjection|ATB#value").ChangeFrom(this, true);
+            Attr(Env + "CFG#DeviceStates|PRM#MotorRunning|ATB#value").ChangeFrom(this, true);
+            Attr(Env + "CFG#ApplicativeStates|ATB#EditingMode").ChangeFrom(this, true);
+            Attr(Env + "CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value").ChangeFrom(this, "ONLINE");
+            Attr("MDL#Environment|CFG#ApplicativeStates|ATB#onOKOfFSButton").ChangeFrom(this, true);
+            Assert.Equal(("0", "30", icon), (Attr("MDL#Environment|CFG#ApplicativeStates|PRM#ParameterSwitchingSet|ATB#ActiveSet").AsString(),
+                acc.AsString(), Attr(Icon).AsString()));
+            Assert.False(lspReadOnly.AsBoolean());                                  // no gating-off update
+            Assert.True(acc.Range.CheckRangeEnabled);                               // no factory reset (it turns range checks off)
+
+            const string StandardMode = "|PRM#Drive_Identification|ATB#Drive_IsStandardMode";
+            HostSetup standard = BrickBehindChecksum.Start(brick => ((IAttribute)brick.Kernel.ElementsProvider.GetElement<ParametersManagerBrick>(HostSetup.SystemDevicePMId)
+                .GetElement("MDL#Topology|CFG#System_New|CFG#Drive_New" + StandardMode)).ChangeFrom(null, "YES"));
+            standard.DriveParameters.Release();
+            int topologyApplied = 0;
+            standard.SystemDevice.TopologyApplied += () => topologyApplied++;
+            ((IAttribute)standard.GetElement(Env + "CFG#ApplicativeStates|ATB#SwitchMode")).ChangeFrom(this, "EXPERT_ONLY");
+            Assert.Equal(0, topologyApplied);                                        // no switch to expert
         }
     }
 }
