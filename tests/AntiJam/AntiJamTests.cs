@@ -146,8 +146,8 @@ namespace Tests.AntiJam
                 Assert.Equal(before, sfty.AsString());
 
                 answer = MsgBt.MsgBtYes;
-                Edit(Control(form, "SFTY"), "7");
-                Assert.Equal("7", sfty.AsString());
+                Edit(Control(form, "SFTY"), "1");
+                Assert.Equal("1", sfty.AsString());
                 Edit(Control(form, "ACC"), "4.0");
                 Assert.Equal(2, shown.Count);
             }

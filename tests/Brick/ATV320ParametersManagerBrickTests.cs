@@ -167,5 +167,14 @@ namespace Tests.Brick
             ((IAttribute)standard.GetElement(Env + "CFG#ApplicativeStates|ATB#SwitchMode")).ChangeFrom(this, "EXPERT_ONLY");
             Assert.Equal(0, topologyApplied);                                        // no switch to expert
         }
+
+        [Fact]
+        public void DriveRanges_HoldInTheModelFromTheStart_SoBothSidesKeepTheirValue()
+        {
+            Assert.False(RamAttr("ACC").ChangeFrom(this, 10000));
+            Assert.False(RamAttr("UNS").ChangeFrom(this, 50));
+            Assert.Equal(("30", 30, "400", 400), (RamAttr("ACC").AsString(), RamInterpreter.GetParameterCurrentValue("ACC"),
+                RamAttr("UNS").AsString(), RamInterpreter.GetParameterCurrentValue("UNS")));
+        }
     }
 }
