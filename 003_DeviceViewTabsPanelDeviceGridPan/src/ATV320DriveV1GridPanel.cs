@@ -122,10 +122,11 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
             }
             else
             {
-                // m_NeedUpdate is never reset, so after the first lock every unlock makes the grid
-                // visible.
                 if (m_NeedUpdate)
+                {
                     psGrid1.Visible = true;
+                    m_NeedUpdate = false;
+                }
             }
         }
 

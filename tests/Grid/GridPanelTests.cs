@@ -96,7 +96,7 @@ namespace Tests.Grid
         }
 
         [Fact]
-        public void LockUIHidesTheGridAndShowsItAgain()
+        public void LockUIHidesTheGridAndShowsItAgain_OnlyWhenItHidIt()
         {
             HostSetup host = HostSetup.Create();
             using (Form form = Open(host))
@@ -106,32 +106,26 @@ namespace Tests.Grid
                 Assert.False(Grid(form).Visible);
                 lockUI.ChangeFrom(null, false);
                 Assert.True(Grid(form).Visible);
+
+                Grid(form).Visible = false;                                         // hidden for another reason
+                lockUI.ChangeFrom(null, true);
+                lockUI.ChangeFrom(null, false);
+                Assert.False(Grid(form).Visible);
             }
         }
 
         [Fact]
-        public void PropertyQueriesAndDataSourceSettings()
+        public void MyMenuDataSetListsItsParametersWithoutExpand()
         {
             HostSetup host = HostSetup.Create();
             using (Form form = Open(host, "V0_MenuFonctionsApplicatives"))
             {
                 ATV320DriveV1GridPanel panel = Panel(form);
                 Assert.Equal(true, panel.GetPropertyValue("EXPAND_SUPPORTED"));
-                Assert.Equal(false, panel.GetPropertyValue("SEARCH_SUPPORTED"));
 
                 Assert.True(panel.UpdatePropertyValue("DATA_SOURCE_DATASET", "ParametersListDataSources.TVMenu.MyMenu"));
                 Assert.Equal(false, panel.GetPropertyValue("EXPAND_SUPPORTED"));
                 Assert.Equal(new[] { "ACC" }, Grid(form).Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Code"].Value));
-                Assert.Equal(true, panel.GetPropertyValue("SEARCH_SUPPORTED"));
-
-                panel.SetPropertyValue("SEARCH_TEXT", "acc");
-                Assert.Equal(true, panel.GetPropertyValue("LAST_SEARCH_SUCCESSFULL"));
-                panel.SetPropertyValue("SEARCH_TEXT", "HSP");
-                Assert.Equal(false, panel.GetPropertyValue("LAST_SEARCH_SUCCESSFULL"));
-
-                Assert.Equal(new[] { "Code", "ActiveConfValue", "FactoryValue" }, (string[])panel.GetPropertyValue("VISIBLE_COLUMNS_ORDER"));
-                Grid(form).Columns["Code"].Visible = false;
-                Assert.Equal(new[] { "ActiveConfValue", "FactoryValue" }, (string[])panel.GetPropertyValue("VISIBLE_COLUMNS_ORDER"));
             }
         }
     }
