@@ -185,6 +185,8 @@ namespace ParametersManager.Descriptors.DataTypes
     public class Int16Type : NumericType
     {
         public Int16Type(string id) : base(id, short.MinValue, short.MaxValue, 2) { }
+        /// <summary>A ushort is a 16-bit word (as the device sends it): its bit pattern is the value.</summary>
+        public override object FromObject(object value) { return value is ushort ? (short)(ushort)value : base.FromObject(value); }
         protected override object Box(long value) { return (short)value; }
         protected override PMAttribute CreateAttribute(string id) { return new Int16Attribute(id, this); }
     }

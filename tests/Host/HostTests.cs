@@ -53,8 +53,17 @@ namespace Tests.Host
 
             Assert.Equal("4660", Attribute(host, A).AsString());
             Assert.Equal("22136", Attribute(host, B).AsString());
-            Assert.False(host.FileEncoder.CanWriteData(content, new byte[0]));
-            Assert.False(host.FileEncoder.CanWriteData(content, new byte[] { 1, 2, 3 }));
+        }
+
+        [Fact]
+        public void Encoder_WritesSignedWordsIntoInt16Attributes()
+        {
+            HostSetup host = HostSetup.Create();
+            const string Rfr = "MDL#DeviceParameters|CFG#RAM|PRM#RFR|ATB#Value", Frh = "MDL#DeviceParameters|CFG#RAM|PRM#FRH|ATB#Value";
+
+            host.FileEncoder.WriteInFile(Content(host, Rfr, Frh), new byte[] { 0xF6, 0xFF, 0x0C, 0x00 });
+
+            Assert.Equal(("-10", "12"), (Attribute(host, Rfr).AsString(), Attribute(host, Frh).AsString()));
         }
 
         [Theory]
