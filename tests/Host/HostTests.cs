@@ -72,6 +72,8 @@ namespace Tests.Host
         [InlineData(true, "DRIVE_SUP", 2, false)]
         [InlineData(true, "DRIVE_LESS", 2, true)]
         [InlineData(true, "DRIVE_LESS", 6, false)]
+        [InlineData(true, "DRIVE_LESS", 0, false)]
+        [InlineData(true, "DRIVE_LESS", 3, false)]
         [InlineData(true, "DOWNLOAD_ONLY", 2, false)]
         [InlineData(true, "NONE", 6, false)]
         public void Encoder_AcceptsAnotherLengthOnlyInTheDowngradedModeThatAllowsIt(bool downgraded, string mode, int length, bool accepted)
