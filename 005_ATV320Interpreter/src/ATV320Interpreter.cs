@@ -56,6 +56,8 @@ namespace ATV320Interpreter
             {
                 lock (AccessLock)
                 {
+                    // An earlier load is released before anything is loaded again.
+                    FinalizePam();
                     // <Added the modification for the Dynacase> - Start
                     // <eventually decompress the sandboxed archive>
                     string assemblyPath = Uri.UnescapeDataString(new UriBuilder(Assembly.GetExecutingAssembly().CodeBase).Path);
@@ -88,10 +90,10 @@ namespace ATV320Interpreter
                     // Both the database DLL and the wrapper DLL must match one of their known
                     // hashes before the wrapper is loaded. If either fails, nothing is loaded and
                     // false is returned.
-                    b = validatedll.ValidateChecksum(tempWrapperDllPath, ChecksumManager.PossibleGPHashKeys)
+                    bool checksumValid = validatedll.ValidateChecksum(tempWrapperDllPath, ChecksumManager.PossibleGPHashKeys)
                         && validatedll.ValidateChecksum(wrapperDLLPath, ChecksumManager.PossibleWrapperHashKeys);
 
-                    if (b)
+                    if (checksumValid)
                     {
                         // <Added the modification for the Dynacase -- To avoid the assertion at the end of the software> - Start
                         // <replace pam_init with its components>
@@ -100,7 +102,7 @@ namespace ATV320Interpreter
                     }
 
                     // <Added the modification for the Dynacase -- To avoid the assertion at the end of the software> - Start
-                    if (wrapperDllHandle != IntPtr.Zero)
+                    if (checksumValid && wrapperDllHandle != IntPtr.Zero)
                     {
                         //  <replace pam_init with its components>---------
                         // pam_init() + part of MyPam_Init from Pam.dll
@@ -117,8 +119,7 @@ namespace ATV320Interpreter
                             if (archiveExtractionResults != null && archiveExtractionResults.Length > 1)
                             {
                                 // Dictionary.Add throws if this handle is already a key; the
-                                // surrounding catch then returns false without calling
-                                // FinalizePam.
+                                // surrounding catch then releases the load and returns false.
                                 m_gpDLL.Add(m_pParamterMangement, archiveExtractionResults[1]);
                             }
 
@@ -149,8 +150,9 @@ namespace ATV320Interpreter
             }
             catch (Exception)
             {
-                // Exceptions are swallowed and reported as false.
-                return b;
+                // Exceptions are swallowed: what was loaded is released and false is reported.
+                FinalizePam();
+                return false;
             }
             return b;
         }

@@ -11,7 +11,7 @@ namespace ATV320Interpreter
             bool result = false;
             if (!string.IsNullOrEmpty(dllPath) && File.Exists(dllPath))
             {
-                using (MD5 md = MD5.Create())
+                using (SHA256 md = SHA256.Create())
                 {
                     using (FileStream stream = File.OpenRead(dllPath))
                     {

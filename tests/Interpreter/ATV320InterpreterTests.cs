@@ -18,6 +18,12 @@ namespace Tests.Interpreter
             var interpreter = new ATV320Interpreter.ATV320Interpreter(new Kernel());
             Assert.False(interpreter.InitializePam("ATV320Database.txt", 0, 0, 0, 0, 0, 0, 0, 0, 0, "ATV320", 0, 0, 0, 0, 0, 0, 0));
             Assert.Empty(interpreter.getParametersMnemo());
+
+            // a library handle left by an earlier load does not pass the check either
+            typeof(ATV320Interpreter.ATV320Interpreter).GetField("wrapperDllHandle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(interpreter, new IntPtr(1));
+            Assert.False(interpreter.InitializePam("ATV320Database.txt", 0, 0, 0, 0, 0, 0, 0, 0, 0, "ATV320", 0, 0, 0, 0, 0, 0, 0));
+            Assert.Empty(interpreter.getParametersMnemo());
         }
 
         [Fact]
