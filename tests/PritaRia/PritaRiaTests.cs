@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using PritaRia;
 using Xunit;
@@ -40,12 +41,21 @@ namespace Tests.PritaRia
                 buttons[1].PerformClick();
                 Assert.Equal(new[] { "+12.5 Hz", "-12.5 Hz" }, steps);
 
-                All(spin).OfType<TextBox>().Single().Text = "13";
+                TextBox text = All(spin).OfType<TextBox>().Single();
+                text.Text = "13";
                 Assert.Equal("13", control.Value);
                 Assert.True(control.ControlNotValidated);
                 spin.RestorePreviouslyValidatedValue();
                 Assert.Equal("12.5 Hz", control.Value);
                 Assert.False(control.ControlNotValidated);
+
+                // Escape discards the edit: Validated sees the validated value, not the typed one.
+                List<object> validated = new List<object>();
+                control.Validated += (s, e) => validated.Add(control.Value);
+                text.Text = "14";
+                typeof(TextBox).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(text, new object[] { new KeyEventArgs(Keys.Escape) });
+                Assert.Equal(new object[] { "12.5 Hz" }, validated.Distinct());
+                Assert.Equal("12.5 Hz", control.Value);
             }
         }
 

@@ -664,11 +664,12 @@ namespace PritaRia
             {
                 if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Tab || e.KeyCode == Keys.Escape)
                 {
-                    this.OnControlValidated(sender, e);
                     if (e.KeyCode == Keys.Escape && this.ValueControlType == ValueControlType.NumericUpDown )
                     {
                         this.numericUpDown.RestorePreviouslyValidatedValue();
                     }
+
+                    this.OnControlValidated(sender, e);
 
                     this.lblName.Select();
                 }
