@@ -71,6 +71,19 @@ namespace Tests.PritaRia
         }
 
         [Fact]
+        public void HidingAndShowingTheLabelKeepsItsColumnWidth()
+        {
+            SketchviewUserControl control = new SketchviewUserControl { LabelWidth = 120 };
+            control.HideLongLabel = true;
+            Assert.Equal(120, control.LabelWidth);
+            control.HideLongLabel = false;
+            control.HideLongLabel = false;
+            Assert.Equal(0, control.LabelWidth);
+            control.HideLongLabel = true;
+            Assert.Equal(120, control.LabelWidth);
+        }
+
+        [Fact]
         public void SxyzNamesAndIdsFollowTheSetNumber()
         {
             Assert.Equal("sb07SketchviewUserControl", Utilities.BuildSxyzControlName((ParameterSet)2, "AD07"));

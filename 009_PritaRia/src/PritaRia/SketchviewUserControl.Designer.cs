@@ -353,8 +353,9 @@ namespace PritaRia
                 if (value && this.LabelWidthStored.HasValue)
                 {
                     this.LabelWidth = this.LabelWidthStored.Value;
+                    this.LabelWidthStored = null;
                 }
-                else
+                else if (!value && !this.LabelWidthStored.HasValue)
                 {
                     this.LabelWidthStored = this.LabelWidth;
                     this.LabelWidth = 0;
