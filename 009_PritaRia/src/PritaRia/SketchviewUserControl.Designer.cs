@@ -905,14 +905,14 @@ namespace PritaRia
                 {
                     if (this.tableLayoutPanel.GetColumn(this.picPencil) >= 0)
                     {
-                        this.tableLayoutPanel.ColumnStyles[this.tableLayoutPanel.GetColumn(this.picPencil)].Width = 0;
+                        this.tableLayoutPanel.ColumnStyles[this.tableLayoutPanel.GetColumn(this.picPencil)].Width = 25;
                     }
                 }
                 else
                 {
                     if (this.tableLayoutPanel.GetColumn(this.picPencil) >= 0)
                     {
-                        this.tableLayoutPanel.ColumnStyles[this.tableLayoutPanel.GetColumn(this.picPencil)].Width = 25;
+                        this.tableLayoutPanel.ColumnStyles[this.tableLayoutPanel.GetColumn(this.picPencil)].Width = 0;
                     }
                 }
             }
