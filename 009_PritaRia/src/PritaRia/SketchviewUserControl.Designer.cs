@@ -177,6 +177,11 @@ namespace PritaRia
                 if (this.valueControlType != value)
                 {
                     this.valueControlType = value;
+                    while (this.panel.Controls.Count > 0)
+                    {
+                        this.panel.Controls[0].Dispose();
+                    }
+
                     this.panel.Controls.Clear();
                     this.combobox = null;
                     this.numericUpDown = null;
