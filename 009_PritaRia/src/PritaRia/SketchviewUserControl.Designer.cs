@@ -967,7 +967,8 @@ namespace PritaRia
             this.tableLayoutPanel = new TableLayoutPanel();
             this.panel = new Panel();
             this.picPencil = new PictureBox();
-            this.toolTipUsrCtrl = new ToolTip();
+            this.components = new Container();
+            this.toolTipUsrCtrl = new ToolTip(this.components);
             this.tableLayoutPanel.SuspendLayout();
             ((ISupportInitialize)this.picPencil).BeginInit();
             this.SuspendLayout();
