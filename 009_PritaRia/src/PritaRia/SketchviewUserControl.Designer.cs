@@ -177,6 +177,11 @@ namespace PritaRia
                 if (this.valueControlType != value)
                 {
                     this.valueControlType = value;
+                    while (this.panel.Controls.Count > 0)
+                    {
+                        this.panel.Controls[0].Dispose();
+                    }
+
                     this.panel.Controls.Clear();
                     this.combobox = null;
                     this.numericUpDown = null;
@@ -353,8 +358,9 @@ namespace PritaRia
                 if (value && this.LabelWidthStored.HasValue)
                 {
                     this.LabelWidth = this.LabelWidthStored.Value;
+                    this.LabelWidthStored = null;
                 }
-                else
+                else if (!value && !this.LabelWidthStored.HasValue)
                 {
                     this.LabelWidthStored = this.LabelWidth;
                     this.LabelWidth = 0;
@@ -664,11 +670,12 @@ namespace PritaRia
             {
                 if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Tab || e.KeyCode == Keys.Escape)
                 {
-                    this.OnControlValidated(sender, e);
                     if (e.KeyCode == Keys.Escape && this.ValueControlType == ValueControlType.NumericUpDown )
                     {
                         this.numericUpDown.RestorePreviouslyValidatedValue();
                     }
+
+                    this.OnControlValidated(sender, e);
 
                     this.lblName.Select();
                 }
@@ -903,14 +910,14 @@ namespace PritaRia
                 {
                     if (this.tableLayoutPanel.GetColumn(this.picPencil) >= 0)
                     {
-                        this.tableLayoutPanel.ColumnStyles[this.tableLayoutPanel.GetColumn(this.picPencil)].Width = 0;
+                        this.tableLayoutPanel.ColumnStyles[this.tableLayoutPanel.GetColumn(this.picPencil)].Width = 25;
                     }
                 }
                 else
                 {
                     if (this.tableLayoutPanel.GetColumn(this.picPencil) >= 0)
                     {
-                        this.tableLayoutPanel.ColumnStyles[this.tableLayoutPanel.GetColumn(this.picPencil)].Width = 25;
+                        this.tableLayoutPanel.ColumnStyles[this.tableLayoutPanel.GetColumn(this.picPencil)].Width = 0;
                     }
                 }
             }
@@ -960,7 +967,8 @@ namespace PritaRia
             this.tableLayoutPanel = new TableLayoutPanel();
             this.panel = new Panel();
             this.picPencil = new PictureBox();
-            this.toolTipUsrCtrl = new ToolTip();
+            this.components = new Container();
+            this.toolTipUsrCtrl = new ToolTip(this.components);
             this.tableLayoutPanel.SuspendLayout();
             ((ISupportInitialize)this.picPencil).BeginInit();
             this.SuspendLayout();
