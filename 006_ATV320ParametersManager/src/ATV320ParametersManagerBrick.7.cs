@@ -846,9 +846,9 @@ namespace ATV320ParametersManager
                             if (String.Equals(driveVersionAttribute.AsString(), selectedFirmwareVersion) || String.Equals("*", selectedFirmwareVersion))
                             {
                                 //If yes, load the parameters configured for the motor
-                                nodeIterator = navigator.Select("/sch:DriveReferenceList/sch:DriveReference/sch:MotorReference[@MPTSValue=" + mptsValue.ToString() + "]", nsmgr);
-                                // Takes the first motor reference with this MPTS value anywhere in
-                                // the file, not only inside the drive reference that matched.
+                                nodeIterator = nodeIterator.Current.Select("./sch:MotorReference[@MPTSValue=" + mptsValue.ToString() + "]", nsmgr);
+                                // Takes the first motor reference with this MPTS value inside the
+                                // drive reference that matched.
                                 nodeIterator.MoveNext();
                                 if (nodeIterator.Current != null)
                                 {

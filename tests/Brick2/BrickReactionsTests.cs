@@ -235,7 +235,8 @@ namespace Tests.Brick2
             RamAttr("MPTS").ChangeFrom(this, 2);
             Assert.Equal("2", environmentMpts.AsString());
 
-            environmentMpts.ChangeFromString(this, "1");                            // motor reference 1 of MotorReferenceMapping.xml
+            environmentMpts.ChangeFromString(this, "1");                            // motor reference 1 of the drive reference matching the firmware ("*"),
+                                                                                    // not of the earlier V2.9IEXX one of MotorReferenceMapping.xml
             host.SystemDevice.ApplyTopology(false);
             Assert.Equal(new[] { "1", "50", "50", "230" }, new[] { "MPTS", "ACC", "DEC", "UNS" }.Select(m => RamAttr(m).AsString()));
             Assert.Equal((50, 230), (RamInterpreter.GetParameterCurrentValue("ACC"), RamInterpreter.GetParameterCurrentValue("UNS")));
