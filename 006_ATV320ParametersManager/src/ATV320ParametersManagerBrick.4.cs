@@ -841,7 +841,10 @@ namespace ATV320ParametersManager
                             if (mnemo.Equals("RPI") || (!monitoredParameters.Contains(mnemo)))
                             {
                                 valueAttribute.ValueChanged += ParameterValueHasChanged;
-                                userfsValueAttribute.ValueChanged += ParameterUserFSValueChanged;
+                                if (userfsValueAttribute != null)
+                                {
+                                    userfsValueAttribute.ValueChanged += ParameterUserFSValueChanged;
+                                }
                             }
                         }
                     }

@@ -914,8 +914,8 @@ namespace ATV320ParametersManager
         public virtual void UpdateParameterValueProperty(IParameter param)
         {
             if (param == null) return;
-            // The value attribute and the user factory value attribute must exist, or the code
-            // below throws. The displayed value attribute is optional.
+            // The value attribute must exist, or the code below throws. The displayed value and
+            // user factory value attributes are optional.
             IExtendedAttribute valueAttribute = param.GetAttribute(_ATTRIBUTE_VALUE);
             IExtendedAttribute displayedValueAttribute = param.GetAttribute(_ATTRIBUTE_DISPLAYED_VALUE);
             IExtendedAttribute userFSValueAttribute = param.GetAttribute(_ATTRIBUTE_USERFSVALUE);
@@ -923,8 +923,9 @@ namespace ATV320ParametersManager
             IAttribute propertyModifiedAttribute = valueAttribute.GetProperty(_PROPERTY_MODIFIEDFS);
 
             // A parameter counts as modified from factory settings when its value text differs
-            // from the user factory value text. The same flag is mirrored on the displayed value.
-            if (valueAttribute.AsString() != userFSValueAttribute.AsString())
+            // from the user factory value text; without a user factory value it does not. The
+            // same flag is mirrored on the displayed value.
+            if (userFSValueAttribute != null && valueAttribute.AsString() != userFSValueAttribute.AsString())
             {
                 propertyModifiedAttribute.ChangeFrom(this, true);
                 if (displayedValueAttribute != null)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Security;
 using ATV320ParametersManager;
 using Host;
@@ -39,6 +40,24 @@ namespace Tests.Brick
             Assert.Equal(("50", "500"), (RamAttr("LSP", "DisplayedMaxValue").AsString(), RamAttr("HSP").AsString()));
             Assert.False(RamAttr("RFR").Range.CheckRangeEnabled);                // monitored: no range check
             Assert.True(RamAttr("ACC").Range.CheckRangeEnabled);
+        }
+
+        [Fact]
+        public void Pretreatments_AndEdits_TakeAParameterWithoutUserFactoryValue()
+        {
+            string model = Path.GetTempFileName();
+            HostSetup noUserFactory = BrickBehindChecksum.Start(brick =>
+            {
+                File.WriteAllText(model, File.ReadAllText(ParametersManagerBrick.ResolvePath(brick.ModelFiles[0]))
+                    .Replace("<Attribute id=\"UserFactoryValue\" type=\"UInt16\" value=\"0\"/><Attribute id=\"mbAddress\" type=\"UInt16\" value=\"11003\"/>", ""));
+                brick.ModelFiles[0] = model;
+            });
+            File.Delete(model);
+            Assert.Null(noUserFactory.DriveModelsRefusal);
+            var key = (IExtendedAttribute)noUserFactory.GetElement(Ram + "KEY|ATB#Value");
+            Assert.Null(((IParameter)key.Parent).GetAttribute("UserFactoryValue"));
+            Assert.True(key.ChangeFrom(this, 5));
+            Assert.Equal(5, noUserFactory.DriveParameters.DicoGpByConfId["RAM"].ps3Interpreter.GetParameterCurrentValue("KEY"));
         }
 
         [Fact]
