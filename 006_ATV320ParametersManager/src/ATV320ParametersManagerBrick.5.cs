@@ -208,14 +208,14 @@ namespace ATV320ParametersManager
                         struct_GP[] GPs = GetGPInstance(confName);
                         if (GPs != null)
                         {
-                            // Only the first non-null GP is consulted; every path through it ends
-                            // the loop, including when that GP does not map the attribute.
+                            // The first non-null GP that maps the attribute converts it; every
+                            // path through that GP ends the loop.
                             foreach (struct_GP GP in GPs)
                             {
                                 if (GP != null)
                                 {
                                     if (!GP.dicoParamMnemoByAttValue.ContainsKey(relatedAttribute))
-                                        break;
+                                        continue;
                                     IATV320Interpreter interpreter = GP.ps3Interpreter;
                                     string mnemo = GP.dicoParamMnemoByAttValue[relatedAttribute];
 
