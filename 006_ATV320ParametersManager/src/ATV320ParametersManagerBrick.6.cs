@@ -267,7 +267,8 @@ namespace ATV320ParametersManager
                     }
 
                     // Each branch writes the slot of the targeted configuration and compares it
-                    // first, so an unchanged value raises no event.
+                    // first, so an unchanged value raises no event. The common branch writes all
+                    // three slots as soon as one of them differs.
                     if (targetId == "Cfg0User" || targetId == "Cfg0Motor") // configuration 0
                     {
                         if (selectedConfigurationParameter.AsObject().Equals(val) == false)
@@ -332,7 +333,7 @@ namespace ATV320ParametersManager
                             }
                         }
                     }
-                    else if (targetId == _GP_CONF_COMMON && selectedConfigurationParameter.AsObject().Equals(val) == false && factoryConfigurationParameter.AsObject().Equals(val) == false && configurationParameter2.AsObject().Equals(val) == false) // configuration common
+                    else if (targetId == _GP_CONF_COMMON && (selectedConfigurationParameter.AsObject().Equals(val) == false || factoryConfigurationParameter.AsObject().Equals(val) == false || configurationParameter2.AsObject().Equals(val) == false)) // configuration common
                     {
                         selectedConfigurationParameter.ChangeFrom(this, val);
                         factoryConfigurationParameter.ChangeFrom(this, val);
