@@ -506,10 +506,11 @@ namespace ATV320ParametersManager
 		}
 		public bool EnableConsistency()
 		{
-			// Uses &= across interpreters. Once one of them fails, the flag stays false, and later
-			// interpreters are still re-enabled but get no refresh. For example, if the first
+			// Uses &= across interpreters. Once one of them fails, the result is false, but each
+			// interpreter that is re-enabled still gets its refresh. For example, if the first
 			// interpreter fails and the second succeeds, the result is false and the second one's
-			// values are not pushed.
+			// values are pushed.
+			bool success = true;
 			bConsistencyEnabled = true;
 			foreach (struct_GP gpStruct in dicoGpByConfId.Values)
 			{
@@ -517,9 +518,10 @@ namespace ATV320ParametersManager
 				{
 					lock (LockAccess)
 					{
-						bConsistencyEnabled &= gpStruct.ps3Interpreter.EnableConsistency();
+						bool enabled = gpStruct.ps3Interpreter.EnableConsistency();
+						success &= enabled;
 
-						if (bConsistencyEnabled)
+						if (enabled)
 						{
 							var interpreter = gpStruct.ps3Interpreter;
 							// The modified list is taken and its properties updated before ranges
@@ -563,6 +565,7 @@ namespace ATV320ParametersManager
 					}
 				}
 			}
+			bConsistencyEnabled = success;
 			// The end of any enable pass also ends the parameter initialisation phase.
 			if(this.bParameterInitialisationInProgress)
 			{
