@@ -267,7 +267,8 @@ namespace ATV320ParametersManager
                     }
 
                     // Each branch writes the slot of the targeted configuration and compares it
-                    // first, so an unchanged value raises no event.
+                    // first, so an unchanged value raises no event. The common branch writes all
+                    // three slots as soon as one of them differs.
                     if (targetId == "Cfg0User" || targetId == "Cfg0Motor") // configuration 0
                     {
                         if (selectedConfigurationParameter.AsObject().Equals(val) == false)
@@ -332,7 +333,7 @@ namespace ATV320ParametersManager
                             }
                         }
                     }
-                    else if (targetId == _GP_CONF_COMMON && selectedConfigurationParameter.AsObject().Equals(val) == false && factoryConfigurationParameter.AsObject().Equals(val) == false && configurationParameter2.AsObject().Equals(val) == false) // configuration common
+                    else if (targetId == _GP_CONF_COMMON && (selectedConfigurationParameter.AsObject().Equals(val) == false || factoryConfigurationParameter.AsObject().Equals(val) == false || configurationParameter2.AsObject().Equals(val) == false)) // configuration common
                     {
                         selectedConfigurationParameter.ChangeFrom(this, val);
                         factoryConfigurationParameter.ChangeFrom(this, val);
@@ -914,8 +915,8 @@ namespace ATV320ParametersManager
         public virtual void UpdateParameterValueProperty(IParameter param)
         {
             if (param == null) return;
-            // The value attribute and the user factory value attribute must exist, or the code
-            // below throws. The displayed value attribute is optional.
+            // The value attribute must exist, or the code below throws. The displayed value and
+            // user factory value attributes are optional.
             IExtendedAttribute valueAttribute = param.GetAttribute(_ATTRIBUTE_VALUE);
             IExtendedAttribute displayedValueAttribute = param.GetAttribute(_ATTRIBUTE_DISPLAYED_VALUE);
             IExtendedAttribute userFSValueAttribute = param.GetAttribute(_ATTRIBUTE_USERFSVALUE);
@@ -923,8 +924,9 @@ namespace ATV320ParametersManager
             IAttribute propertyModifiedAttribute = valueAttribute.GetProperty(_PROPERTY_MODIFIEDFS);
 
             // A parameter counts as modified from factory settings when its value text differs
-            // from the user factory value text. The same flag is mirrored on the displayed value.
-            if (valueAttribute.AsString() != userFSValueAttribute.AsString())
+            // from the user factory value text; without a user factory value it does not. The
+            // same flag is mirrored on the displayed value.
+            if (userFSValueAttribute != null && valueAttribute.AsString() != userFSValueAttribute.AsString())
             {
                 propertyModifiedAttribute.ChangeFrom(this, true);
                 if (displayedValueAttribute != null)
