@@ -32,6 +32,25 @@ namespace Tests.Tools
         }
 
         [Fact]
+        public void Writing_CopiesSchemaBooleansWrittenAsDigitsOrWords()
+        {
+            var settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
+            settings.Schemas.Add(null, XmlReader.Create(new StringReader("<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">" +
+                "<xs:element name=\"in\"><xs:complexType><xs:attribute name=\"on\" type=\"xs:boolean\"/>" +
+                "<xs:attribute name=\"off\" type=\"xs:boolean\"/></xs:complexType></xs:element></xs:schema>")));
+            var reader = XmlReader.Create(new StringReader("<in on=\"1\" off=\"false\"/>"), settings);
+            reader.MoveToContent();
+            var output = new StringBuilder();
+            XmlWriter writer = Writing.CreateXmlWriter(false, true, output);
+            Writing.StartBuffer(writer, "root", null);
+            Writing.CopyAnAttributeIfExists(reader, writer, "on", "a");
+            Writing.CopyAnAttributeIfExists(reader, writer, "off", "b");
+            Writing.CopyAnAttribute(reader, writer, "on", "c");
+            Writing.CloseBuffer(writer);
+            Assert.Equal("<root a=\"1\" b=\"0\" c=\"1\" />", output.ToString());
+        }
+
+        [Fact]
         public void DoubleDictionnary_KeepsEntriesByTwoKeysAndDropsEmptyFirstKeys()
         {
             var d = new DoubleDictionnary<string, int, string>();

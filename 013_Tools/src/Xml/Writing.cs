@@ -101,16 +101,19 @@ namespace Tools.Xml
                 // Special case of boolean
                 if (inputReader.ValueType == typeof(Boolean))
                 {
-                    // Boolean.Parse accepts only "true" or "false" (any case, trimmed), so a
-                    // schema boolean written as "1" or "0" throws a FormatException here.
-                    Boolean valueAsBoolean = Boolean.Parse(attributeValue);
-                    if (valueAsBoolean)
+                    // "0" and "1" are already in the wanted form, so only "true"/"false" go
+                    // through Boolean.Parse; any other text throws a FormatException.
+                    if (attributeValue != "0" && attributeValue != "1")
                     {
-                        attributeValue = "1";
-                    }
-                    else
-                    {
-                        attributeValue = "0";
+                        Boolean valueAsBoolean = Boolean.Parse(attributeValue);
+                        if (valueAsBoolean)
+                        {
+                            attributeValue = "1";
+                        }
+                        else
+                        {
+                            attributeValue = "0";
+                        }
                     }
                 }
 
