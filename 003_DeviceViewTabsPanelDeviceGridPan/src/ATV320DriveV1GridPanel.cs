@@ -268,8 +268,9 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
 
                 SetConfigurationButtonsTooltip(confName0.AsString(), confName1.AsString(), confName2.AsString());
                 // columnActiveConfAttribute is set only in SetConfiguration, and only when the
-                // Columns model was found.
-                columnActiveConfAttribute.ChangeFrom(this, tempString);
+                // Columns model was found; without it there is no column label to write.
+                if (columnActiveConfAttribute != null)
+                    columnActiveConfAttribute.ChangeFrom(this, tempString);
             }
         }
 
@@ -462,7 +463,8 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                     // QRC-21108 Back to CNFS = 1 when connecting LCB or Safety
                     attribute.ChangeFrom(this, 1);
                 }
-                columnActiveConfAttribute.ChangeFrom(this, activeConfName);
+                if (columnActiveConfAttribute != null)
+                    columnActiveConfAttribute.ChangeFrom(this, activeConfName);
 
                 // When offline and not in SINGLE mode, all three configuration buttons are
                 // re-enabled if any one of them reads "False".

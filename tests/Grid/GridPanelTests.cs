@@ -60,6 +60,24 @@ namespace Tests.Grid
         }
 
         [Fact]
+        public void WithoutAColumnModelTheButtonsStillFollowTheNames()
+        {
+            HostSetup host = HostSetup.Create();
+            var panel = new ATV320DriveV1GridPanel();
+            panel.SetKernel(host.Kernel);
+            panel.SetConfiguration("<GridPanel/>");
+            using (var form = new Form())
+            {
+                form.Controls.Add(panel);
+                form.Show();
+                Application.DoEvents();
+                Attribute(host, ConfNames + "1").ChangeFrom(null, "Pump");
+                Attribute(host, Cnfs).ChangeFromString(null, "CNF1");
+                Assert.Equal("Pump", host.Functions.GetFunctionState("DEV#DriveFunctions", "Configuration2Service", "labelId"));
+            }
+        }
+
+        [Fact]
         public void EditingASafetyParameterAsksThePopupAndCancelCancels()
         {
             HostSetup host = HostSetup.Create();
