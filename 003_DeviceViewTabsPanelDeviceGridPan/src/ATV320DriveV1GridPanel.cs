@@ -70,6 +70,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
             if (lockUIAttr != null)
             {
                 lockUIAttr.ValueChanged += new IAttributeValueChangedHandler(lockUIAttr_ValueChanged);
+                Disposed += (s, ev) => lockUIAttr.ValueChanged -= new IAttributeValueChangedHandler(lockUIAttr_ValueChanged);
             }
 
             // The KEY subscription is made once per device parameter model. IsInitializaed is set
@@ -546,8 +547,8 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
         {
 
             bool result = false;
-            // Exceptions from the base class or the casts are caught and false is returned. The
-            // formatted message is built but not used.
+            // Exceptions from the base class or the casts are caught, traced, and the result so far
+            // is returned.
             try
             {
                 // Unlike SetPropertyValue, the base class runs first here, and its result is
@@ -577,6 +578,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
             catch (Exception ex)
             {
                 string message = string.Format("Message = {0}{1}StackTrace = {2}", ex.Message, Environment.NewLine, ex.StackTrace);
+                System.Diagnostics.Trace.WriteLine(message);
             }
             return result;
         }
