@@ -25,8 +25,8 @@ namespace ATV320DriveV1DeviceServices.Common
         {
             this.addresses = addresses;
             this.parameters = parameters;
-            // count starts at the array length even when some slots are already null.
-            count = parameters.Length;
+            // count is the number of filled slots; slots already null are free.
+            count = Array.FindAll(parameters, parameter => parameter != null).Length;
             this.maxSize = maxSize;
         }
 
