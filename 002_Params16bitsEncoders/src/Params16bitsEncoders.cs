@@ -150,7 +150,7 @@ namespace Params16bitsEncoders
                 // second, so bytes 0x34, 0x12 give 0x1234.
                 ushort NewData = (ushort)((fileData[count + 1] << 8) | fileData[count]);
 
-                if ((atb != null) && (atb.AsObject() != (object)NewData))
+                if ((atb != null) && !NewData.Equals(atb.AsObject()))
                 {
                     atb.ChangeFrom(this, NewData);
                 }
