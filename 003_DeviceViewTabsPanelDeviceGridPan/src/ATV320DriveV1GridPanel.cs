@@ -70,6 +70,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
             if (lockUIAttr != null)
             {
                 lockUIAttr.ValueChanged += new IAttributeValueChangedHandler(lockUIAttr_ValueChanged);
+                Disposed += (s, ev) => lockUIAttr.ValueChanged -= new IAttributeValueChangedHandler(lockUIAttr_ValueChanged);
             }
 
             // The KEY subscription is made once per device parameter model. IsInitializaed is set
@@ -268,8 +269,9 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
 
                 SetConfigurationButtonsTooltip(confName0.AsString(), confName1.AsString(), confName2.AsString());
                 // columnActiveConfAttribute is set only in SetConfiguration, and only when the
-                // Columns model was found.
-                columnActiveConfAttribute.ChangeFrom(this, tempString);
+                // Columns model was found; without it there is no column label to write.
+                if (columnActiveConfAttribute != null)
+                    columnActiveConfAttribute.ChangeFrom(this, tempString);
             }
         }
 
@@ -462,7 +464,8 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                     // QRC-21108 Back to CNFS = 1 when connecting LCB or Safety
                     attribute.ChangeFrom(this, 1);
                 }
-                columnActiveConfAttribute.ChangeFrom(this, activeConfName);
+                if (columnActiveConfAttribute != null)
+                    columnActiveConfAttribute.ChangeFrom(this, activeConfName);
 
                 // When offline and not in SINGLE mode, all three configuration buttons are
                 // re-enabled if any one of them reads "False".
@@ -544,8 +547,8 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
         {
 
             bool result = false;
-            // Exceptions from the base class or the casts are caught and false is returned. The
-            // formatted message is built but not used.
+            // Exceptions from the base class or the casts are caught, traced, and the result so far
+            // is returned.
             try
             {
                 // Unlike SetPropertyValue, the base class runs first here, and its result is
@@ -575,6 +578,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
             catch (Exception ex)
             {
                 string message = string.Format("Message = {0}{1}StackTrace = {2}", ex.Message, Environment.NewLine, ex.StackTrace);
+                System.Diagnostics.Trace.WriteLine(message);
             }
             return result;
         }
