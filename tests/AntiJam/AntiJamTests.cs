@@ -127,6 +127,23 @@ namespace Tests.AntiJam
         }
 
         [Fact]
+        public void AnIpAddressIsWrittenOctetByOctetOnlyWhenItHasAnOctetForEachCode()
+        {
+            HostSetup host = HostSetup.Create();
+            using (Form form = Open(host))
+            {
+                var presenter = (ATV320SolarAntiJamBusinessPresenter)Panel(form).Presenter.BusinessPresenter;
+                var address = new IpAddress("0", "0", "0", "0") { IpCodes = new List<string> { "O1CT", "O1CG", "CTVU", "C1CT" } };
+                var info = new SketchViewSetControlInfo { ValueControlType = ValueControlType.IpAddress, IPAddressInfo = address, Value = "192.168.1" };
+                Assert.Equal("0.0.0.0", presenter.WriteEditModeValue(info, false, true));
+                Assert.Equal("0", Attribute(host, Ram + "O1CT|ATB#Value").AsString());
+                info.Value = "192.168.1.20";
+                Assert.Equal("192.168.1.20", presenter.WriteEditModeValue(info, false, true));
+                Assert.Equal("20", Attribute(host, Ram + "C1CT|ATB#Value").AsString());
+            }
+        }
+
+        [Fact]
         public void ASafetyParameterIsEditedOnlyAfterTheUserConfirms()
         {
             HostSetup host = HostSetup.Create();

@@ -1785,12 +1785,12 @@ namespace RalviTra
 
             if (ipAddress != null)
             {
-                if (!string.IsNullOrEmpty(controlInfo.Value.ToString()))
+                if (!string.IsNullOrEmpty(controlInfo.Value.ToString()) && controlInfo.Value.ToString().Split('.').Length >= ipAddress.IpCodes.Count)
                 {
                     // The dotted address is split into octets that are matched to IpCodes by
                     // position. Each index is moved forward even when a code has no attribute, so
-                    // positions stay in line. More codes than octets would index past the split
-                    // array.
+                    // positions stay in line. An address with fewer octets than codes writes
+                    // nothing, like an empty one.
                     string[] splitValue = controlInfo.Value.ToString().Split(new[] { '.' });
                     int ipCodeIndex = 0;
 
