@@ -1608,9 +1608,8 @@ namespace RalviTra
                     IParameter paramActive = attr.Parent as IParameter;
                     if (paramActive != null)
                     {
-                        // This assumes the Value attribute has a ReadOnly property. Without one it
-                        // throws.
-                        controlInfo.ValueControlEnabled = !paramActive.GetAttribute(AttributeNames.Value).GetProperty(AttributeNames.ReadOnly).AsBoolean();
+                        // A Value attribute without a ReadOnly property leaves the control enabled.
+                        controlInfo.ValueControlEnabled = !(paramActive.GetAttribute(AttributeNames.Value).GetProperty(AttributeNames.ReadOnly)?.AsBoolean() ?? false);
                     }
                 }
 
@@ -1641,7 +1640,7 @@ namespace RalviTra
                         IParameter paramActive = attr.Parent as IParameter;
                         if (paramActive != null)
                         {
-                            controlInfo.ValueControlEnabled = !paramActive.GetAttribute(AttributeNames.Value).GetProperty(AttributeNames.ReadOnly).AsBoolean();
+                            controlInfo.ValueControlEnabled = !(paramActive.GetAttribute(AttributeNames.Value).GetProperty(AttributeNames.ReadOnly)?.AsBoolean() ?? false);
                         }
                     }
 
