@@ -127,6 +127,26 @@ namespace Tests.AntiJam
         }
 
         [Fact]
+        public void ASwitchingParameterEditIsWrittenToTheSetParameterOfItsADxxControlAndToTheParameter()
+        {
+            HostSetup host = HostSetup.Create();
+            using (Form form = Open(host))
+            {
+                string ad01 = Utilities.BuildSketchviewControlName("AD01", "");
+                string set1 = Utilities.BuildSxyzControlName(ParameterSet.A, ad01);
+                Panel(form).Presenter.SendSetInfoRequest("Initialize", new Dictionary<string, SketchViewSetControlInfo>
+                {
+                    [ad01] = new SketchViewSetControlInfo { Id = ad01, ParameterCode = "AD01", ValueControlType = ValueControlType.Numeric, Value = "" },
+                    [set1] = new SketchViewSetControlInfo { Id = set1, ParameterCode = "S101", ValueControlType = ValueControlType.Numeric, Value = "" },
+                });
+                var edit = new SketchViewSetControlInfo { Id = "AD01_SwitchingParameter_Set1", ParameterCode = "UNS", ValueControlType = ValueControlType.Numeric, Value = "230" };
+                Assert.Equal("230", Action(form, "WriteEditModeValue", new object[] { edit, false }));
+                Assert.Equal("230", Attribute(host, Ram + "S101|ATB#Value").AsString());
+                Assert.Equal("230", Attribute(host, Ram + "UNS|ATB#Value").AsString());
+            }
+        }
+
+        [Fact]
         public void AnIpAddressIsWrittenOctetByOctetOnlyWhenItHasAnOctetForEachCode()
         {
             HostSetup host = HostSetup.Create();

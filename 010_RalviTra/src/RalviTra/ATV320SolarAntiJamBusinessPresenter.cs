@@ -900,6 +900,12 @@ namespace RalviTra
             {
                 if (!String.IsNullOrEmpty(controlInfo.Value.ParameterCode))
                 {
+                    // An ADxx control receives the edits of its switching parameters, e.g. of
+                    // "AD01_SwitchingParameter_Set2" for AD01.
+                    if (PritaRia.Utilities.GetADxxParameterControlNumber(controlInfo.Value.ParameterCode) > 0)
+                    {
+                        this.switchingParmetersADxxMapping[controlInfo.Value.ParameterCode + SwitchingParameterSuffix] = controlInfo.Value.Id;
+                    }
                     IParameter parameter = LinkedConfiguration.GetParameter(controlInfo.Value.ParameterCode);
 
                     IAttribute valueAttrib = this.GetAttributeOfParameterFromLinkedConf(controlInfo.Value.ParameterCode, AttributeNames.Value);
