@@ -308,6 +308,10 @@ namespace Tests.AntiJam
             Assert.Equal("10", address.ParamValueByIndex(0));
             Assert.Null(address.UpdateIpAddress("IPX", "1"));
             Assert.Equal(-1, address.ParamIndexByCode("IPX"));
+
+            var typed = new IpAddress("192.168.0.10") { IpCodes = address.IpCodes };
+            Assert.Equal("192.168.5.10", typed.UpdateIpAddress("IPA3", "5"));
+            Assert.Equal("5", typed.ParamValueByCode("IPA3"));
         }
     }
 }

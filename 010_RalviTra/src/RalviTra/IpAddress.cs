@@ -75,12 +75,11 @@ namespace RalviTra
         }
 
         /// <summary>
-        /// Only the string is set here; IpValues stays null until IP is assigned through the
-        /// property.
+        /// The string is assigned through IP, so IpValues holds its parts.
         /// </summary>
         public IpAddress(string addr)
         {
-            ipValue = addr;
+            IP = addr;
         }
         public IpAddress(string A, string B, string C, string D)
         {
