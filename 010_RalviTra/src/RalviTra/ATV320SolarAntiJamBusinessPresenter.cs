@@ -342,7 +342,7 @@ namespace RalviTra
                     if (controlInfo.ValueControlType == ValueControlType.Numeric)
                     {
                         string rawValue = GetRawValueFromEditModeValue(value, controlInfo.ParameterCode);
-                        if (rawValue != null)
+                        if (!string.IsNullOrEmpty(rawValue))
                         {
                             value = rawValue;
                         }
