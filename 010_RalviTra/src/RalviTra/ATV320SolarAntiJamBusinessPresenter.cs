@@ -1028,6 +1028,8 @@ namespace RalviTra
             string systemDevicePath = linkedDomain + "#" + ExtraDataPath;
 
             ParametersManagerBrick systemDevicePMBrick = this.kernel.ElementsProvider.GetElement<ParametersManagerBrick>(systemDevicePath);
+            // A new Initialize replaces the state handlers of an earlier one instead of adding more.
+            DetachStateHandlers();
             HmisAttribute = GetAttributeOfParameterFromLinkedConf("HMIS", AttributeNames.Value);
 
             if (systemDevicePMBrick != null)
@@ -1245,6 +1247,7 @@ namespace RalviTra
         /// <returns>True, if successful</returns>        
         public override bool ReleasePresenter()
         {
+            DetachStateHandlers();
             return true;
         }
 
@@ -1254,6 +1257,22 @@ namespace RalviTra
         public override void Unload()
         {
             base.Unload();
+            DetachStateHandlers();
+        }
+
+        /// <summary>
+        /// The drive's states no longer notify this presenter; Initialize attaches them again.
+        /// </summary>
+        private void DetachStateHandlers()
+        {
+            if (SynchronizedAttribute != null)
+            {
+                SynchronizedAttribute.ValueChanged -= SynchronizedAttributeValueChanged;
+            }
+            foreach (IAttribute state in new[] { HmisAttribute, MotorRunningAttribute, CmdPnlActiveAttribute, IsFaultAttribute }.Where(a => a != null))
+            {
+                state.ValueChanged -= SetAutotuneButtonState;
+            }
         }
 
 
