@@ -1421,13 +1421,7 @@ namespace RalviTra
 
                     //Gets displayed value of the given parameter
                     case "GetDisplayedValue":
-                        // This branch is reached only when the arguments are a
-                        // SketchViewSetControlInfo, so the arguments can never also be a string
-                        // here, and this case leaves Result null.
-                        if (arguments != null && arguments is string)
-                        {
-                            response.Result = GetDisplayModeValue(arguments as string, AttributeNames.Value);
-                        }
+                        response.Result = GetDisplayModeValue(info.ParameterCode, AttributeNames.Value);
                         break;
 
                     // Gets displayed value of the given enum code of parameter
