@@ -1559,9 +1559,8 @@ namespace RalviTra
                 this.UpdateOnValueChange(controlInfo);
             }
 
-            // The id ends with the displayed-value suffix, which is not used by any of the links
-            // registered here.
-            if (objectIdString.EndsWith(AttributeSuffix.DisplayedValue))
+            // The id ends with the decimal-number suffix of a numeric control's DecimalNb link.
+            if (objectIdString.EndsWith(AttributeSuffix.DecimalNumber))
             {
                 this.UpdateOnDecimalNumberChange(objectIdString);
             }
@@ -1640,12 +1639,12 @@ namespace RalviTra
         /// <summary>
         /// Method to adjust the displayed decimals based on the application setting
         /// </summary>
-        /// <param name="id">Id of the changed displayed value link</param>
+        /// <param name="id">Id of the changed decimal number link</param>
         private void UpdateOnDecimalNumberChange(string id)
         {
             SketchViewSetControlInfo controlInfo;
             // This is called only when the id ends with the suffix, so IndexOf always finds it.
-            string controlId = id.Substring(0, id.IndexOf(AttributeSuffix.DisplayedValue, StringComparison.InvariantCulture));
+            string controlId = id.Substring(0, id.IndexOf(AttributeSuffix.DecimalNumber, StringComparison.InvariantCulture));
             if (SketchviewSetControlsInfo.TryGetValue(controlId, out controlInfo))
             {
                 IAttribute attr;
