@@ -127,6 +127,43 @@ namespace Tests.AntiJam
         }
 
         [Fact]
+        public void ASwitchingParameterEditIsWrittenToTheSetParameterOfItsADxxControlAndToTheParameter()
+        {
+            HostSetup host = HostSetup.Create();
+            using (Form form = Open(host))
+            {
+                string ad01 = Utilities.BuildSketchviewControlName("AD01", "");
+                string set1 = Utilities.BuildSxyzControlName(ParameterSet.A, ad01);
+                Panel(form).Presenter.SendSetInfoRequest("Initialize", new Dictionary<string, SketchViewSetControlInfo>
+                {
+                    [ad01] = new SketchViewSetControlInfo { Id = ad01, ParameterCode = "AD01", ValueControlType = ValueControlType.Numeric, Value = "" },
+                    [set1] = new SketchViewSetControlInfo { Id = set1, ParameterCode = "S101", ValueControlType = ValueControlType.Numeric, Value = "" },
+                });
+                var edit = new SketchViewSetControlInfo { Id = "AD01_SwitchingParameter_Set1", ParameterCode = "UNS", ValueControlType = ValueControlType.Numeric, Value = "230" };
+                Assert.Equal("230", Action(form, "WriteEditModeValue", new object[] { edit, false }));
+                Assert.Equal("230", Attribute(host, Ram + "S101|ATB#Value").AsString());
+                Assert.Equal("230", Attribute(host, Ram + "UNS|ATB#Value").AsString());
+            }
+        }
+
+        [Fact]
+        public void AnIpAddressIsWrittenOctetByOctetOnlyWhenItHasAnOctetForEachCode()
+        {
+            HostSetup host = HostSetup.Create();
+            using (Form form = Open(host))
+            {
+                var presenter = (ATV320SolarAntiJamBusinessPresenter)Panel(form).Presenter.BusinessPresenter;
+                var address = new IpAddress("0", "0", "0", "0") { IpCodes = new List<string> { "O1CT", "O1CG", "CTVU", "C1CT" } };
+                var info = new SketchViewSetControlInfo { ValueControlType = ValueControlType.IpAddress, IPAddressInfo = address, Value = "192.168.1" };
+                Assert.Equal("0.0.0.0", presenter.WriteEditModeValue(info, false, true));
+                Assert.Equal("0", Attribute(host, Ram + "O1CT|ATB#Value").AsString());
+                info.Value = "192.168.1.20";
+                Assert.Equal("192.168.1.20", presenter.WriteEditModeValue(info, false, true));
+                Assert.Equal("20", Attribute(host, Ram + "C1CT|ATB#Value").AsString());
+            }
+        }
+
+        [Fact]
         public void ASafetyParameterIsEditedOnlyAfterTheUserConfirms()
         {
             HostSetup host = HostSetup.Create();
@@ -271,6 +308,10 @@ namespace Tests.AntiJam
             Assert.Equal("10", address.ParamValueByIndex(0));
             Assert.Null(address.UpdateIpAddress("IPX", "1"));
             Assert.Equal(-1, address.ParamIndexByCode("IPX"));
+
+            var typed = new IpAddress("192.168.0.10") { IpCodes = address.IpCodes };
+            Assert.Equal("192.168.5.10", typed.UpdateIpAddress("IPA3", "5"));
+            Assert.Equal("5", typed.ParamValueByCode("IPA3"));
         }
     }
 }

@@ -342,7 +342,7 @@ namespace RalviTra
                     if (controlInfo.ValueControlType == ValueControlType.Numeric)
                     {
                         string rawValue = GetRawValueFromEditModeValue(value, controlInfo.ParameterCode);
-                        if (rawValue != null)
+                        if (!string.IsNullOrEmpty(rawValue))
                         {
                             value = rawValue;
                         }
@@ -900,6 +900,12 @@ namespace RalviTra
             {
                 if (!String.IsNullOrEmpty(controlInfo.Value.ParameterCode))
                 {
+                    // An ADxx control receives the edits of its switching parameters, e.g. of
+                    // "AD01_SwitchingParameter_Set2" for AD01.
+                    if (PritaRia.Utilities.GetADxxParameterControlNumber(controlInfo.Value.ParameterCode) > 0)
+                    {
+                        this.switchingParmetersADxxMapping[controlInfo.Value.ParameterCode + SwitchingParameterSuffix] = controlInfo.Value.Id;
+                    }
                     IParameter parameter = LinkedConfiguration.GetParameter(controlInfo.Value.ParameterCode);
 
                     IAttribute valueAttrib = this.GetAttributeOfParameterFromLinkedConf(controlInfo.Value.ParameterCode, AttributeNames.Value);
@@ -1022,6 +1028,8 @@ namespace RalviTra
             string systemDevicePath = linkedDomain + "#" + ExtraDataPath;
 
             ParametersManagerBrick systemDevicePMBrick = this.kernel.ElementsProvider.GetElement<ParametersManagerBrick>(systemDevicePath);
+            // A new Initialize replaces the state handlers of an earlier one instead of adding more.
+            DetachStateHandlers();
             HmisAttribute = GetAttributeOfParameterFromLinkedConf("HMIS", AttributeNames.Value);
 
             if (systemDevicePMBrick != null)
@@ -1239,6 +1247,7 @@ namespace RalviTra
         /// <returns>True, if successful</returns>        
         public override bool ReleasePresenter()
         {
+            DetachStateHandlers();
             return true;
         }
 
@@ -1248,6 +1257,22 @@ namespace RalviTra
         public override void Unload()
         {
             base.Unload();
+            DetachStateHandlers();
+        }
+
+        /// <summary>
+        /// The drive's states no longer notify this presenter; Initialize attaches them again.
+        /// </summary>
+        private void DetachStateHandlers()
+        {
+            if (SynchronizedAttribute != null)
+            {
+                SynchronizedAttribute.ValueChanged -= SynchronizedAttributeValueChanged;
+            }
+            foreach (IAttribute state in new[] { HmisAttribute, MotorRunningAttribute, CmdPnlActiveAttribute, IsFaultAttribute }.Where(a => a != null))
+            {
+                state.ValueChanged -= SetAutotuneButtonState;
+            }
         }
 
 
@@ -1396,13 +1421,7 @@ namespace RalviTra
 
                     //Gets displayed value of the given parameter
                     case "GetDisplayedValue":
-                        // This branch is reached only when the arguments are a
-                        // SketchViewSetControlInfo, so the arguments can never also be a string
-                        // here, and this case leaves Result null.
-                        if (arguments != null && arguments is string)
-                        {
-                            response.Result = GetDisplayModeValue(arguments as string, AttributeNames.Value);
-                        }
+                        response.Result = GetDisplayModeValue(info.ParameterCode, AttributeNames.Value);
                         break;
 
                     // Gets displayed value of the given enum code of parameter
@@ -1540,9 +1559,8 @@ namespace RalviTra
                 this.UpdateOnValueChange(controlInfo);
             }
 
-            // The id ends with the displayed-value suffix, which is not used by any of the links
-            // registered here.
-            if (objectIdString.EndsWith(AttributeSuffix.DisplayedValue))
+            // The id ends with the decimal-number suffix of a numeric control's DecimalNb link.
+            if (objectIdString.EndsWith(AttributeSuffix.DecimalNumber))
             {
                 this.UpdateOnDecimalNumberChange(objectIdString);
             }
@@ -1608,9 +1626,8 @@ namespace RalviTra
                     IParameter paramActive = attr.Parent as IParameter;
                     if (paramActive != null)
                     {
-                        // This assumes the Value attribute has a ReadOnly property. Without one it
-                        // throws.
-                        controlInfo.ValueControlEnabled = !paramActive.GetAttribute(AttributeNames.Value).GetProperty(AttributeNames.ReadOnly).AsBoolean();
+                        // A Value attribute without a ReadOnly property leaves the control enabled.
+                        controlInfo.ValueControlEnabled = !(paramActive.GetAttribute(AttributeNames.Value).GetProperty(AttributeNames.ReadOnly)?.AsBoolean() ?? false);
                     }
                 }
 
@@ -1622,12 +1639,12 @@ namespace RalviTra
         /// <summary>
         /// Method to adjust the displayed decimals based on the application setting
         /// </summary>
-        /// <param name="id">Id of the changed displayed value link</param>
+        /// <param name="id">Id of the changed decimal number link</param>
         private void UpdateOnDecimalNumberChange(string id)
         {
             SketchViewSetControlInfo controlInfo;
             // This is called only when the id ends with the suffix, so IndexOf always finds it.
-            string controlId = id.Substring(0, id.IndexOf(AttributeSuffix.DisplayedValue, StringComparison.InvariantCulture));
+            string controlId = id.Substring(0, id.IndexOf(AttributeSuffix.DecimalNumber, StringComparison.InvariantCulture));
             if (SketchviewSetControlsInfo.TryGetValue(controlId, out controlInfo))
             {
                 IAttribute attr;
@@ -1641,7 +1658,7 @@ namespace RalviTra
                         IParameter paramActive = attr.Parent as IParameter;
                         if (paramActive != null)
                         {
-                            controlInfo.ValueControlEnabled = !paramActive.GetAttribute(AttributeNames.Value).GetProperty(AttributeNames.ReadOnly).AsBoolean();
+                            controlInfo.ValueControlEnabled = !(paramActive.GetAttribute(AttributeNames.Value).GetProperty(AttributeNames.ReadOnly)?.AsBoolean() ?? false);
                         }
                     }
 
@@ -1785,12 +1802,12 @@ namespace RalviTra
 
             if (ipAddress != null)
             {
-                if (!string.IsNullOrEmpty(controlInfo.Value.ToString()))
+                if (!string.IsNullOrEmpty(controlInfo.Value.ToString()) && controlInfo.Value.ToString().Split('.').Length >= ipAddress.IpCodes.Count)
                 {
                     // The dotted address is split into octets that are matched to IpCodes by
                     // position. Each index is moved forward even when a code has no attribute, so
-                    // positions stay in line. More codes than octets would index past the split
-                    // array.
+                    // positions stay in line. An address with fewer octets than codes writes
+                    // nothing, like an empty one.
                     string[] splitValue = controlInfo.Value.ToString().Split(new[] { '.' });
                     int ipCodeIndex = 0;
 
