@@ -113,7 +113,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
             // Locking hides the grid only if it was visible and records that in m_NeedUpdate.
             // Unlocking shows it again only when this handler hid it, so a grid hidden for another
             // reason stays hidden.
-            if ((bool)attribute.AsBoolean())
+            if (attribute.AsBoolean())
             {
                 if (psGrid1.Visible)
                 {
@@ -428,10 +428,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
 
 
                 //QRC-21142
-                bool boolConnAttribute = false;
-                boolConnAttribute = GetBooleanConnexionAttribute(ATTRIBUTE_CONNEXION_PATH);
-                
-                m_IsConnected = boolConnAttribute;
+                m_IsConnected = GetBooleanConnexionAttribute(ATTRIBUTE_CONNEXION_PATH);
 
                 confSwitchEnabledAttribute.ChangeFrom(this, false);
                 string activeConfName = "Conf0";
