@@ -294,24 +294,24 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
         public override void SetConfiguration(string buffer)
         {
             base.SetConfiguration(buffer);
-            XmlDocument tempXmlDocument = new XmlDocument();
-            if (!String.IsNullOrEmpty(buffer) && !tempXmlDocument.Equals(String.Empty))
+            XmlDocument configurationDocument = new XmlDocument();
+            if (!String.IsNullOrEmpty(buffer) && !configurationDocument.Equals(String.Empty))
             {
-                tempXmlDocument.InnerXml = buffer;
-                XmlNodeList results1 = tempXmlDocument.GetElementsByTagName("ParameterManagerPortId");
-                if (results1.Count > 0)
+                configurationDocument.InnerXml = buffer;
+                XmlNodeList portIdNodes = configurationDocument.GetElementsByTagName("ParameterManagerPortId");
+                if (portIdNodes.Count > 0)
                 {
-                    XmlAttribute portIdAttr = results1[0].Attributes["value"];
+                    XmlAttribute portIdAttr = portIdNodes[0].Attributes["value"];
                     if (portIdAttr != null)
                     {
                         this.m_ParameterManagerPortId = portIdAttr.Value;
                     }
                 }
 
-                XmlNodeList results2 = tempXmlDocument.GetElementsByTagName("Model");
-                if (results2.Count > 0)
+                XmlNodeList modelNodes = configurationDocument.GetElementsByTagName("Model");
+                if (modelNodes.Count > 0)
                 {
-                    XmlAttribute modelIdAttr = results2[0].Attributes["id"];
+                    XmlAttribute modelIdAttr = modelNodes[0].Attributes["id"];
                     if (modelIdAttr != null)
                     {
                         this.m_ModelId = modelIdAttr.Value;
