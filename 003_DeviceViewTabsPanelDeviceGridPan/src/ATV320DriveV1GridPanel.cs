@@ -507,10 +507,10 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                 case "DATA_SOURCE_PMPORT_MODELID":
                     // The value must be a KeyValuePair of port and model id, otherwise the cast
                     // throws. A null port or an empty id is ignored.
-                    KeyValuePair<IParametersManagerPort, string> obj = (KeyValuePair<IParametersManagerPort, string>)propertyValue;
-                    if(obj.Key == null || string.IsNullOrEmpty(obj.Value))
+                    KeyValuePair<IParametersManagerPort, string> portAndModelId = (KeyValuePair<IParametersManagerPort, string>)propertyValue;
+                    if(portAndModelId.Key == null || string.IsNullOrEmpty(portAndModelId.Value))
                         break;
-                    IModel device = obj.Key.GetModel(obj.Value);
+                    IModel device = portAndModelId.Key.GetModel(portAndModelId.Value);
                     // Reference equality skips refilling the safety dictionaries when the same
                     // model is supplied again.
                     if ((object)localDevicePM == device)
@@ -560,10 +560,10 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                         break;
 
                     case "DATA_SOURCE_PMPORT_MODELID":
-                        KeyValuePair<IParametersManagerPort, string> obj = (KeyValuePair<IParametersManagerPort, string>)propertyValue;
-                        if (obj.Key == null || string.IsNullOrEmpty(obj.Value))
+                        KeyValuePair<IParametersManagerPort, string> portAndModelId = (KeyValuePair<IParametersManagerPort, string>)propertyValue;
+                        if (portAndModelId.Key == null || string.IsNullOrEmpty(portAndModelId.Value))
                             break;
-                        IModel device = obj.Key.GetModel(obj.Value);
+                        IModel device = portAndModelId.Key.GetModel(portAndModelId.Value);
                         if ((object)localDevicePM == device)
                             break;
                         localDevicePM = device;
