@@ -230,9 +230,9 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
             // activeConfValAttribute is.
             if (activeConfValAttribute != null)
             {
-                string iActConf = activeConfValAttribute.AsString();
+                string activeConf = activeConfValAttribute.AsString();
 
-                string tempString = "";
+                string activeConfName = "";
 
                 // An empty name is replaced by a default such as "Conf0". Writing the default
                 // raises ValueChanged on that name, which calls this handler again; the second
@@ -254,16 +254,16 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
 
                 // CNFS values other than CNF0 to CNF2 leave the label empty. For example, "CNF1"
                 // with ConfName1 = "Pump" writes "Pump" to the column, while "NO" writes "".
-                switch (iActConf)
+                switch (activeConf)
                 {
                     case "CNF0":
-                        tempString = confName0.AsString();
+                        activeConfName = confName0.AsString();
                         break;
                     case "CNF1":
-                        tempString = confName1.AsString();
+                        activeConfName = confName1.AsString();
                         break;
                     case "CNF2":
-                        tempString = confName2.AsString();
+                        activeConfName = confName2.AsString();
                         break;
                 }
 
@@ -271,7 +271,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                 // columnActiveConfAttribute is set only in SetConfiguration, and only when the
                 // Columns model was found; without it there is no column label to write.
                 if (columnActiveConfAttribute != null)
-                    columnActiveConfAttribute.ChangeFrom(this, tempString);
+                    columnActiveConfAttribute.ChangeFrom(this, activeConfName);
             }
         }
 
