@@ -49,10 +49,10 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
         {
             base.OnLoad(e);
             ATV320DeviceBrick = kernel.ElementsProvider.GetElement<DeviceBrick>(ATV320DeviceBrickId);
-            SystemDeviceBrick tempDevice = ATV320DeviceBrick.ParentDevice as SystemDeviceBrick;
-            if (tempDevice != null)
+            SystemDeviceBrick parentSystemDevice = ATV320DeviceBrick.ParentDevice as SystemDeviceBrick;
+            if (parentSystemDevice != null)
             {
-                ATV320sysDevice = tempDevice;
+                ATV320sysDevice = parentSystemDevice;
             }
             // The label is refreshed on load only if SetConfiguration has already bound the
             // configuration attributes; otherwise the first attribute change fills it.
@@ -364,12 +364,12 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                 // through DATA_SOURCE_PMPORT_MODELID.
                 if (m_safetyMsgs.SafetyParameters.ContainsKey(paramName))
                 {
-                    SafetyPopupWindow w = new SafetyPopupWindow(
+                    SafetyPopupWindow safetyPopup = new SafetyPopupWindow(
                         m_safetyMsgs.SafetyParameters[paramName],
                         ePopupButtonType.OK_CANCEL_ENABLED);
                     // The dialog is modal on this panel. Any result other than OK, including
                     // closing the window, cancels the edit.
-                    DialogResult dr = w.ShowDialog(this);
+                    DialogResult dr = safetyPopup.ShowDialog(this);
                     if (dr != DialogResult.OK)
                         e.Cancel = true;
                 }
@@ -405,7 +405,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
         private void ActiveConfValAttribute_ValueChanged(object sender, IAttribute attribute)
         {
             IModel parameterModel = provider.GetModel("DeviceParameters");
-            IConfiguration whConf = parameterModel.GetConfiguration("ConfModeInfo");
+            IConfiguration confModeInfoConf = parameterModel.GetConfiguration("ConfModeInfo");
 
             if (userPMProvider == null)
             {
