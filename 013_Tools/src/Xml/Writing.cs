@@ -34,9 +34,7 @@ namespace Tools.Xml
             xmlSettings.OmitXmlDeclaration = omitDeclaration;
             // The caller owns the returned writer and must close it, through CloseBuffer or
             // otherwise, before the StringBuilder holds the full text.
-            XmlWriter xmlW = System.Xml.XmlWriter.Create(output, xmlSettings);
-
-            return xmlW;
+            return System.Xml.XmlWriter.Create(output, xmlSettings);
         }
 
         /// <summary>
