@@ -49,10 +49,10 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
         {
             base.OnLoad(e);
             ATV320DeviceBrick = kernel.ElementsProvider.GetElement<DeviceBrick>(ATV320DeviceBrickId);
-            SystemDeviceBrick tempDevice = ATV320DeviceBrick.ParentDevice as SystemDeviceBrick;
-            if (tempDevice != null)
+            SystemDeviceBrick parentSystemDevice = ATV320DeviceBrick.ParentDevice as SystemDeviceBrick;
+            if (parentSystemDevice != null)
             {
-                ATV320sysDevice = tempDevice;
+                ATV320sysDevice = parentSystemDevice;
             }
             // The label is refreshed on load only if SetConfiguration has already bound the
             // configuration attributes; otherwise the first attribute change fills it.
@@ -113,7 +113,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
             // Locking hides the grid only if it was visible and records that in m_NeedUpdate.
             // Unlocking shows it again only when this handler hid it, so a grid hidden for another
             // reason stays hidden.
-            if ((bool)attribute.AsBoolean())
+            if (attribute.AsBoolean())
             {
                 if (psGrid1.Visible)
                 {
@@ -230,9 +230,9 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
             // activeConfValAttribute is.
             if (activeConfValAttribute != null)
             {
-                string iActConf = activeConfValAttribute.AsString();
+                string activeConf = activeConfValAttribute.AsString();
 
-                string tempString = "";
+                string activeConfName = "";
 
                 // An empty name is replaced by a default such as "Conf0". Writing the default
                 // raises ValueChanged on that name, which calls this handler again; the second
@@ -254,16 +254,16 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
 
                 // CNFS values other than CNF0 to CNF2 leave the label empty. For example, "CNF1"
                 // with ConfName1 = "Pump" writes "Pump" to the column, while "NO" writes "".
-                switch (iActConf)
+                switch (activeConf)
                 {
                     case "CNF0":
-                        tempString = confName0.AsString();
+                        activeConfName = confName0.AsString();
                         break;
                     case "CNF1":
-                        tempString = confName1.AsString();
+                        activeConfName = confName1.AsString();
                         break;
                     case "CNF2":
-                        tempString = confName2.AsString();
+                        activeConfName = confName2.AsString();
                         break;
                 }
 
@@ -271,7 +271,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                 // columnActiveConfAttribute is set only in SetConfiguration, and only when the
                 // Columns model was found; without it there is no column label to write.
                 if (columnActiveConfAttribute != null)
-                    columnActiveConfAttribute.ChangeFrom(this, tempString);
+                    columnActiveConfAttribute.ChangeFrom(this, activeConfName);
             }
         }
 
@@ -294,24 +294,24 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
         public override void SetConfiguration(string buffer)
         {
             base.SetConfiguration(buffer);
-            XmlDocument tempXmlDocument = new XmlDocument();
-            if (!String.IsNullOrEmpty(buffer) && !tempXmlDocument.Equals(String.Empty))
+            XmlDocument configurationDocument = new XmlDocument();
+            if (!String.IsNullOrEmpty(buffer) && !configurationDocument.Equals(String.Empty))
             {
-                tempXmlDocument.InnerXml = buffer;
-                XmlNodeList results1 = tempXmlDocument.GetElementsByTagName("ParameterManagerPortId");
-                if (results1.Count > 0)
+                configurationDocument.InnerXml = buffer;
+                XmlNodeList portIdNodes = configurationDocument.GetElementsByTagName("ParameterManagerPortId");
+                if (portIdNodes.Count > 0)
                 {
-                    XmlAttribute portIdAttr = results1[0].Attributes["value"];
+                    XmlAttribute portIdAttr = portIdNodes[0].Attributes["value"];
                     if (portIdAttr != null)
                     {
                         this.m_ParameterManagerPortId = portIdAttr.Value;
                     }
                 }
 
-                XmlNodeList results2 = tempXmlDocument.GetElementsByTagName("Model");
-                if (results2.Count > 0)
+                XmlNodeList modelNodes = configurationDocument.GetElementsByTagName("Model");
+                if (modelNodes.Count > 0)
                 {
-                    XmlAttribute modelIdAttr = results2[0].Attributes["id"];
+                    XmlAttribute modelIdAttr = modelNodes[0].Attributes["id"];
                     if (modelIdAttr != null)
                     {
                         this.m_ModelId = modelIdAttr.Value;
@@ -364,12 +364,12 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                 // through DATA_SOURCE_PMPORT_MODELID.
                 if (m_safetyMsgs.SafetyParameters.ContainsKey(paramName))
                 {
-                    SafetyPopupWindow w = new SafetyPopupWindow(
+                    SafetyPopupWindow safetyPopup = new SafetyPopupWindow(
                         m_safetyMsgs.SafetyParameters[paramName],
                         ePopupButtonType.OK_CANCEL_ENABLED);
                     // The dialog is modal on this panel. Any result other than OK, including
                     // closing the window, cancels the edit.
-                    DialogResult dr = w.ShowDialog(this);
+                    DialogResult dr = safetyPopup.ShowDialog(this);
                     if (dr != DialogResult.OK)
                         e.Cancel = true;
                 }
@@ -405,7 +405,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
         private void ActiveConfValAttribute_ValueChanged(object sender, IAttribute attribute)
         {
             IModel parameterModel = provider.GetModel("DeviceParameters");
-            IConfiguration whConf = parameterModel.GetConfiguration("ConfModeInfo");
+            IConfiguration confModeInfoConf = parameterModel.GetConfiguration("ConfModeInfo");
 
             if (userPMProvider == null)
             {
@@ -428,10 +428,7 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
 
 
                 //QRC-21142
-                bool boolConnAttribute = false;
-                boolConnAttribute = GetBooleanConnexionAttribute(ATTRIBUTE_CONNEXION_PATH);
-                
-                m_IsConnected = boolConnAttribute;
+                m_IsConnected = GetBooleanConnexionAttribute(ATTRIBUTE_CONNEXION_PATH);
 
                 confSwitchEnabledAttribute.ChangeFrom(this, false);
                 string activeConfName = "Conf0";
@@ -510,10 +507,10 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                 case "DATA_SOURCE_PMPORT_MODELID":
                     // The value must be a KeyValuePair of port and model id, otherwise the cast
                     // throws. A null port or an empty id is ignored.
-                    KeyValuePair<IParametersManagerPort, string> obj = (KeyValuePair<IParametersManagerPort, string>)propertyValue;
-                    if(obj.Key == null || string.IsNullOrEmpty(obj.Value))
+                    KeyValuePair<IParametersManagerPort, string> portAndModelId = (KeyValuePair<IParametersManagerPort, string>)propertyValue;
+                    if(portAndModelId.Key == null || string.IsNullOrEmpty(portAndModelId.Value))
                         break;
-                    IModel device = obj.Key.GetModel(obj.Value);
+                    IModel device = portAndModelId.Key.GetModel(portAndModelId.Value);
                     // Reference equality skips refilling the safety dictionaries when the same
                     // model is supplied again.
                     if ((object)localDevicePM == device)
@@ -563,10 +560,10 @@ namespace DeviceView.TabsPanel.DeviceGridPanel
                         break;
 
                     case "DATA_SOURCE_PMPORT_MODELID":
-                        KeyValuePair<IParametersManagerPort, string> obj = (KeyValuePair<IParametersManagerPort, string>)propertyValue;
-                        if (obj.Key == null || string.IsNullOrEmpty(obj.Value))
+                        KeyValuePair<IParametersManagerPort, string> portAndModelId = (KeyValuePair<IParametersManagerPort, string>)propertyValue;
+                        if (portAndModelId.Key == null || string.IsNullOrEmpty(portAndModelId.Value))
                             break;
-                        IModel device = obj.Key.GetModel(obj.Value);
+                        IModel device = portAndModelId.Key.GetModel(portAndModelId.Value);
                         if ((object)localDevicePM == device)
                             break;
                         localDevicePM = device;
