@@ -773,12 +773,12 @@ namespace PritaRia
                 foreach (Control control in this.Controls)
                 {
                     this.toolTipUsrCtrl.SetToolTip(control, value);
-                    foreach (Control control1 in control.Controls)
+                    foreach (Control child in control.Controls)
                     {
-                        this.toolTipUsrCtrl.SetToolTip(control1, value);
-                        foreach (Control control2 in control1.Controls)
+                        this.toolTipUsrCtrl.SetToolTip(child, value);
+                        foreach (Control grandchild in child.Controls)
                         {
-                            this.toolTipUsrCtrl.SetToolTip(control2, value);
+                            this.toolTipUsrCtrl.SetToolTip(grandchild, value);
                         }
                     }
                 }
