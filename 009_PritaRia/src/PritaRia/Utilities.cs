@@ -165,11 +165,11 @@ namespace PritaRia
             // null id throws here.
             Regex checkControlId = new Regex(@"^(AD|ad)(?<Index>\d+)", RegexOptions.Compiled);
             Match match = checkControlId.Match(adxxControlId);
-            int parameterId;
+            int parameterNumber;
             // The TryParse result is ignored, so a failed match or an overflowing number leaves
-            // parameterId at 0; for example "AD07" gives 7 and "XY07" gives 0.
-            int.TryParse(match.Groups["Index"].Value, NumberStyles.Integer, CultureInfo.CurrentCulture, out parameterId);
-            return parameterId;
+            // parameterNumber at 0; for example "AD07" gives 7 and "XY07" gives 0.
+            int.TryParse(match.Groups["Index"].Value, NumberStyles.Integer, CultureInfo.CurrentCulture, out parameterNumber);
+            return parameterNumber;
         }
 
         /// <summary>
