@@ -49,9 +49,7 @@ namespace ATV320SolarAntiJamHMI
                 if (eventMessages[i] is EventInfo)
                 {
                     EventInfo info = eventMessages[i] as EventInfo;
-                    var infoId = info.InfoId;
-                    var value = info.Value;
-                    SetEventInfoIdValue(infoId, value);
+                    SetEventInfoIdValue(info.InfoId, info.Value);
                 }
             }
         }
