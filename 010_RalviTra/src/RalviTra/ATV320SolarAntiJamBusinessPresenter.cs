@@ -1447,19 +1447,18 @@ namespace RalviTra
                     //Write edit mode value into drive.
                     case "WriteEditModeValue":
                         object[] controlInfoAndForceWrite = arguments as object[];
-                        object[] value = controlInfoAndForceWrite;
-                        if (controlInfoAndForceWrite != null && value.Length == 2 &&
-                            (info = value[0] as SketchViewSetControlInfo) != null && value[1] is bool)
+                        if (controlInfoAndForceWrite != null && controlInfoAndForceWrite.Length == 2 &&
+                            (info = controlInfoAndForceWrite[0] as SketchViewSetControlInfo) != null && controlInfoAndForceWrite[1] is bool)
                         {
                             // Controls whose id contains the switching suffix go through the
                             // set-aware write. All others use the plain write.
                             if (info.Id.Contains(SwitchingParameterSuffix))
                             {
-                                response.Result = WriteEditModeValueSet(info, (bool)value[1]);
+                                response.Result = WriteEditModeValueSet(info, (bool)controlInfoAndForceWrite[1]);
                             }
                             else
                             {
-                                response.Result = WriteEditedValue(info, (bool)value[1]);
+                                response.Result = WriteEditedValue(info, (bool)controlInfoAndForceWrite[1]);
                             }
                         }
                         break;
@@ -1471,10 +1470,9 @@ namespace RalviTra
                     //Display safety popup
                     case "DisplaySafetyDialogBox":
                         object[] dialogArgs = arguments as object[];
-                        object[] dialogParams = dialogArgs;
-                        if (dialogArgs != null && dialogParams.Length == 3)
+                        if (dialogArgs != null && dialogArgs.Length == 3)
                         {
-                            response.Result = this.DisplaySafetyDialogBox(dialogParams);
+                            response.Result = this.DisplaySafetyDialogBox(dialogArgs);
                         }
                         break;
 
@@ -1485,8 +1483,7 @@ namespace RalviTra
                         ShowDialog(dialogPanelId);
                         break;
                     case "MessageDialogg":
-                        var messageDialogParams = arguments as object[];
-                        object[] messageDialogArgs = messageDialogParams;
+                        object[] messageDialogArgs = arguments as object[];
                         if (messageDialogArgs == null || messageDialogArgs.Length != 2)
                             break;
                         if (!(messageDialogArgs[0] is MsgConf) || !(messageDialogArgs[1] is List<string>))
