@@ -1710,7 +1710,7 @@ namespace RalviTra
             {
                 // The action buttons are shown only when the drive is synchronized and the
                 // presenter is in direct mode.
-                value = (attribute.AsString() == SynchronizedYes.ToString());
+                value = (attribute.AsString() == SynchronizedYes);
                 value = value && _isDirectMode;
             }
 
@@ -1772,7 +1772,7 @@ namespace RalviTra
             if (PanelId == null)
                 return null;
             // The dialog is given two placeholder objects as its arguments.
-            return ((FunctionsManagerBrick)this.kernel.ElementsProvider.GetElements<FunctionsManagerBrick>()[0]).DisplayComplexDialogBox(PanelId, new object[] { new object(), new object() });
+            return this.kernel.ElementsProvider.GetElements<FunctionsManagerBrick>()[0].DisplayComplexDialogBox(PanelId, new object[] { new object(), new object() });
         }
 
 
