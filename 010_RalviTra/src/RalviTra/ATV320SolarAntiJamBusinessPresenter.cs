@@ -74,7 +74,7 @@ namespace RalviTra
         /// <summary>
         /// Mapping betwen SxyZ control names and corresponding Dxx control names.
         /// </summary>
-        private Dictionary<string, string> switchingParmetersADxxMapping = new Dictionary<string, string>();
+        private Dictionary<string, string> switchingParametersADxxMapping = new Dictionary<string, string>();
 
         /// <summary>
         /// This class is used to extract the details from the identifier of switching parameters.
@@ -401,7 +401,7 @@ namespace RalviTra
                 SwitchingParameterDetails switchingParameterDetail = new SwitchingParameterDetails(controlInfo.Id);
 
                 string controlId = null;
-                if (this.switchingParmetersADxxMapping.TryGetValue(switchingParameterDetail.ControlName, out controlId))
+                if (this.switchingParametersADxxMapping.TryGetValue(switchingParameterDetail.ControlName, out controlId))
                 {
                     SketchViewSetControlInfo controlToBeValidated;
 
@@ -763,19 +763,19 @@ namespace RalviTra
         /// <returns>Short label of parameter</returns>
         public string GetShortLabel(string parameterId)
         {
-            string shortlLabel = string.Empty;
+            string shortLabel = string.Empty;
             IAttribute attribute = GetAttributeOfParameterFromLinkedConf(parameterId, AttributeNames.ShortLabel);
             if (attribute != null)
             {
-                shortlLabel = attribute.AsString();
+                shortLabel = attribute.AsString();
                 // An empty label falls back to the parameter id. A missing attribute still returns
                 // empty.
-                if (string.IsNullOrEmpty(shortlLabel))
+                if (string.IsNullOrEmpty(shortLabel))
                 {
-                    shortlLabel = parameterId;
+                    shortLabel = parameterId;
                 }
             }
-            return shortlLabel;
+            return shortLabel;
         }
 
         public object GetSafetyMessage(string parameterId)
@@ -904,7 +904,7 @@ namespace RalviTra
                     // "AD01_SwitchingParameter_Set2" for AD01.
                     if (PritaRia.Utilities.GetADxxParameterControlNumber(controlInfo.Value.ParameterCode) > 0)
                     {
-                        this.switchingParmetersADxxMapping[controlInfo.Value.ParameterCode + SwitchingParameterSuffix] = controlInfo.Value.Id;
+                        this.switchingParametersADxxMapping[controlInfo.Value.ParameterCode + SwitchingParameterSuffix] = controlInfo.Value.Id;
                     }
                     IParameter parameter = LinkedConfiguration.GetParameter(controlInfo.Value.ParameterCode);
 
@@ -1012,8 +1012,8 @@ namespace RalviTra
             SketchviewSetControlsInfo = controlsInfo;
             string linkedDomain = this.kernel.DomainId;
             string path = ParameterManagerBrickPath;
-            string bricPath = linkedDomain + "#" + DeviceBrickPath;
-            _deviceBrick = this.kernel.ElementsProvider.GetElement<DeviceBrick>(bricPath);
+            string brickPath = linkedDomain + "#" + DeviceBrickPath;
+            _deviceBrick = this.kernel.ElementsProvider.GetElement<DeviceBrick>(brickPath);
             ParametersManagerBrick deviceParameterBrick = this.kernel.ElementsProvider.GetElement<ParametersManagerBrick>(path);
 
             // This assumes the parameter manager brick exists. A missing brick throws here.
@@ -1161,7 +1161,7 @@ namespace RalviTra
         /// <returns>Collection of strings containing allowed values</returns>
         protected Collection<string> GetPossibleValuesOfEditionAttribute(IAttribute editAttribute)
         {
-            Collection<string> eumDisplayedValues = new Collection<string>();
+            Collection<string> enumDisplayedValues = new Collection<string>();
 
             if (editAttribute != null && editAttribute.Range != null)
             {
@@ -1174,7 +1174,7 @@ namespace RalviTra
                     {
                         foreach (object value in setRange.Values)
                         {
-                            eumDisplayedValues.Add(Convert.ToString(value, CultureInfo.InvariantCulture));
+                            enumDisplayedValues.Add(Convert.ToString(value, CultureInfo.InvariantCulture));
                         }
                     }
                 }
@@ -1186,7 +1186,7 @@ namespace RalviTra
                     {
                         foreach (object value in setRange.Values)
                         {
-                            eumDisplayedValues.Remove(Convert.ToString(value, CultureInfo.InvariantCulture));
+                            enumDisplayedValues.Remove(Convert.ToString(value, CultureInfo.InvariantCulture));
                         }
                     }
                 }
@@ -1197,21 +1197,21 @@ namespace RalviTra
                 IEnumerableAttribute enumAttr = editAttribute as IEnumerableAttribute;
                 if (enumAttr != null)
                 {
-                    Collection<string> codes = eumDisplayedValues;
-                    eumDisplayedValues = new Collection<string>();
+                    Collection<string> codes = enumDisplayedValues;
+                    enumDisplayedValues = new Collection<string>();
                     foreach (string code in codes)
                     {
                         string enumVal = enumAttr.GetDisplayedValueFromCode(code);
                         // Labels are kept in first-seen order.
-                        if (!eumDisplayedValues.Contains(enumVal))
+                        if (!enumDisplayedValues.Contains(enumVal))
                         {
-                            eumDisplayedValues.Add(enumVal);
+                            enumDisplayedValues.Add(enumVal);
                         }
                     }
                 }
             }
 
-            return eumDisplayedValues;
+            return enumDisplayedValues;
         }
 
         /// <summary>
