@@ -359,10 +359,10 @@ namespace RalviTra
                     //Check whether the edited value is in the range, we can set flag now false
                     if (devicevalue != null && devicevalue.Length > 0 && devicevalue[0] != null)
                     {
-                        bool isTrue;
-                        if (Boolean.TryParse(Convert.ToString(devicevalue[0], CultureInfo.CurrentCulture), out isTrue))
+                        bool isWritten;
+                        if (Boolean.TryParse(Convert.ToString(devicevalue[0], CultureInfo.CurrentCulture), out isWritten))
                         {
-                            if (!isTrue)
+                            if (!isWritten)
                             {
                                 CheckIfNumericValueWithinRange(controlInfo, value, attrEditing);
                             }
@@ -582,10 +582,10 @@ namespace RalviTra
                     //Check whether the edited value is in the range, we can set flag now false
                     if (devicevalue != null && devicevalue.Length > 0 && devicevalue[0] != null)
                     {
-                        bool isTrue;
-                        if (Boolean.TryParse(Convert.ToString(devicevalue[0], CultureInfo.CurrentCulture), out isTrue))
+                        bool isWritten;
+                        if (Boolean.TryParse(Convert.ToString(devicevalue[0], CultureInfo.CurrentCulture), out isWritten))
                         {
-                            if (!isTrue)
+                            if (!isWritten)
                             {
                                 CheckIfNumericValueWithinRange(controlInfo, value, attrEditing);
                             }
@@ -1332,11 +1332,11 @@ namespace RalviTra
         /// <param name="controlInfo">Sketch set control info</param>
         public void RestorePreviouslyValidatedNumericValue(SketchViewSetControlInfo controlInfo)
         {
-            string controlId = controlInfo.ParameterCode;
+            string parameterCode = controlInfo.ParameterCode;
             IAttribute isEditingAttr;
             // Clearing the editing flag ends the session, so the model's last validated value
             // applies again.
-            if ((isEditingAttr = GetAttributeOfParameterFromActiveConf(controlId, AttributeNames.Editing)) != null)
+            if ((isEditingAttr = GetAttributeOfParameterFromActiveConf(parameterCode, AttributeNames.Editing)) != null)
             {
                 isEditingAttr.ChangeFrom(this, false);
             }
