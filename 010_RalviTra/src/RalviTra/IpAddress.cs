@@ -225,7 +225,7 @@ namespace RalviTra
         {
             // An unknown code gives -1 and the method returns null without changing anything.
             int index = ParamIndexByCode(code);
-            if (index >= 0 && index < 4)
+            if (index >= 0 && index < Count)
             {
                 // The string value is stored as given, with no range check.
                 paramValues[index] = changedValue;
