@@ -32,8 +32,8 @@ namespace RalviTra
             {
                 ipValue = value;
                 List<string> ipParts = new List<string>();
-                string[] info = this.ipValue.Split('.');
-                ipParts.AddRange(info);
+                string[] ipChunks = this.ipValue.Split('.');
+                ipParts.AddRange(ipChunks);
                 IpValues = ipParts;
             }
         }
