@@ -74,7 +74,7 @@ namespace RalviTra
         /// <summary>
         /// Mapping betwen SxyZ control names and corresponding Dxx control names.
         /// </summary>
-        private Dictionary<string, string> switchingParmetersADxxMapping = new Dictionary<string, string>();
+        private Dictionary<string, string> switchingParametersADxxMapping = new Dictionary<string, string>();
 
         /// <summary>
         /// This class is used to extract the details from the identifier of switching parameters.
@@ -359,10 +359,10 @@ namespace RalviTra
                     //Check whether the edited value is in the range, we can set flag now false
                     if (devicevalue != null && devicevalue.Length > 0 && devicevalue[0] != null)
                     {
-                        bool isTrue;
-                        if (Boolean.TryParse(Convert.ToString(devicevalue[0], CultureInfo.CurrentCulture), out isTrue))
+                        bool isWritten;
+                        if (Boolean.TryParse(Convert.ToString(devicevalue[0], CultureInfo.CurrentCulture), out isWritten))
                         {
-                            if (!isTrue)
+                            if (!isWritten)
                             {
                                 CheckIfNumericValueWithinRange(controlInfo, value, attrEditing);
                             }
@@ -401,7 +401,7 @@ namespace RalviTra
                 SwitchingParameterDetails switchingParameterDetail = new SwitchingParameterDetails(controlInfo.Id);
 
                 string controlId = null;
-                if (this.switchingParmetersADxxMapping.TryGetValue(switchingParameterDetail.ControlName, out controlId))
+                if (this.switchingParametersADxxMapping.TryGetValue(switchingParameterDetail.ControlName, out controlId))
                 {
                     SketchViewSetControlInfo controlToBeValidated;
 
@@ -582,10 +582,10 @@ namespace RalviTra
                     //Check whether the edited value is in the range, we can set flag now false
                     if (devicevalue != null && devicevalue.Length > 0 && devicevalue[0] != null)
                     {
-                        bool isTrue;
-                        if (Boolean.TryParse(Convert.ToString(devicevalue[0], CultureInfo.CurrentCulture), out isTrue))
+                        bool isWritten;
+                        if (Boolean.TryParse(Convert.ToString(devicevalue[0], CultureInfo.CurrentCulture), out isWritten))
                         {
-                            if (!isTrue)
+                            if (!isWritten)
                             {
                                 CheckIfNumericValueWithinRange(controlInfo, value, attrEditing);
                             }
@@ -763,19 +763,19 @@ namespace RalviTra
         /// <returns>Short label of parameter</returns>
         public string GetShortLabel(string parameterId)
         {
-            string shortlLabel = string.Empty;
+            string shortLabel = string.Empty;
             IAttribute attribute = GetAttributeOfParameterFromLinkedConf(parameterId, AttributeNames.ShortLabel);
             if (attribute != null)
             {
-                shortlLabel = attribute.AsString();
+                shortLabel = attribute.AsString();
                 // An empty label falls back to the parameter id. A missing attribute still returns
                 // empty.
-                if (string.IsNullOrEmpty(shortlLabel))
+                if (string.IsNullOrEmpty(shortLabel))
                 {
-                    shortlLabel = parameterId;
+                    shortLabel = parameterId;
                 }
             }
-            return shortlLabel;
+            return shortLabel;
         }
 
         public object GetSafetyMessage(string parameterId)
@@ -904,7 +904,7 @@ namespace RalviTra
                     // "AD01_SwitchingParameter_Set2" for AD01.
                     if (PritaRia.Utilities.GetADxxParameterControlNumber(controlInfo.Value.ParameterCode) > 0)
                     {
-                        this.switchingParmetersADxxMapping[controlInfo.Value.ParameterCode + SwitchingParameterSuffix] = controlInfo.Value.Id;
+                        this.switchingParametersADxxMapping[controlInfo.Value.ParameterCode + SwitchingParameterSuffix] = controlInfo.Value.Id;
                     }
                     IParameter parameter = LinkedConfiguration.GetParameter(controlInfo.Value.ParameterCode);
 
@@ -1012,8 +1012,8 @@ namespace RalviTra
             SketchviewSetControlsInfo = controlsInfo;
             string linkedDomain = this.kernel.DomainId;
             string path = ParameterManagerBrickPath;
-            string bricPath = linkedDomain + "#" + DeviceBrickPath;
-            _deviceBrick = this.kernel.ElementsProvider.GetElement<DeviceBrick>(bricPath);
+            string brickPath = linkedDomain + "#" + DeviceBrickPath;
+            _deviceBrick = this.kernel.ElementsProvider.GetElement<DeviceBrick>(brickPath);
             ParametersManagerBrick deviceParameterBrick = this.kernel.ElementsProvider.GetElement<ParametersManagerBrick>(path);
 
             // This assumes the parameter manager brick exists. A missing brick throws here.
@@ -1161,7 +1161,7 @@ namespace RalviTra
         /// <returns>Collection of strings containing allowed values</returns>
         protected Collection<string> GetPossibleValuesOfEditionAttribute(IAttribute editAttribute)
         {
-            Collection<string> eumDisplayedValues = new Collection<string>();
+            Collection<string> enumDisplayedValues = new Collection<string>();
 
             if (editAttribute != null && editAttribute.Range != null)
             {
@@ -1174,7 +1174,7 @@ namespace RalviTra
                     {
                         foreach (object value in setRange.Values)
                         {
-                            eumDisplayedValues.Add(Convert.ToString(value, CultureInfo.InvariantCulture));
+                            enumDisplayedValues.Add(Convert.ToString(value, CultureInfo.InvariantCulture));
                         }
                     }
                 }
@@ -1186,7 +1186,7 @@ namespace RalviTra
                     {
                         foreach (object value in setRange.Values)
                         {
-                            eumDisplayedValues.Remove(Convert.ToString(value, CultureInfo.InvariantCulture));
+                            enumDisplayedValues.Remove(Convert.ToString(value, CultureInfo.InvariantCulture));
                         }
                     }
                 }
@@ -1197,21 +1197,21 @@ namespace RalviTra
                 IEnumerableAttribute enumAttr = editAttribute as IEnumerableAttribute;
                 if (enumAttr != null)
                 {
-                    Collection<string> codes = eumDisplayedValues;
-                    eumDisplayedValues = new Collection<string>();
+                    Collection<string> codes = enumDisplayedValues;
+                    enumDisplayedValues = new Collection<string>();
                     foreach (string code in codes)
                     {
                         string enumVal = enumAttr.GetDisplayedValueFromCode(code);
                         // Labels are kept in first-seen order.
-                        if (!eumDisplayedValues.Contains(enumVal))
+                        if (!enumDisplayedValues.Contains(enumVal))
                         {
-                            eumDisplayedValues.Add(enumVal);
+                            enumDisplayedValues.Add(enumVal);
                         }
                     }
                 }
             }
 
-            return eumDisplayedValues;
+            return enumDisplayedValues;
         }
 
         /// <summary>
@@ -1332,11 +1332,11 @@ namespace RalviTra
         /// <param name="controlInfo">Sketch set control info</param>
         public void RestorePreviouslyValidatedNumericValue(SketchViewSetControlInfo controlInfo)
         {
-            string controlId = controlInfo.ParameterCode;
+            string parameterCode = controlInfo.ParameterCode;
             IAttribute isEditingAttr;
             // Clearing the editing flag ends the session, so the model's last validated value
             // applies again.
-            if ((isEditingAttr = GetAttributeOfParameterFromActiveConf(controlId, AttributeNames.Editing)) != null)
+            if ((isEditingAttr = GetAttributeOfParameterFromActiveConf(parameterCode, AttributeNames.Editing)) != null)
             {
                 isEditingAttr.ChangeFrom(this, false);
             }
@@ -1447,19 +1447,18 @@ namespace RalviTra
                     //Write edit mode value into drive.
                     case "WriteEditModeValue":
                         object[] controlInfoAndForceWrite = arguments as object[];
-                        object[] value = controlInfoAndForceWrite;
-                        if (controlInfoAndForceWrite != null && value.Length == 2 &&
-                            (info = value[0] as SketchViewSetControlInfo) != null && value[1] is bool)
+                        if (controlInfoAndForceWrite != null && controlInfoAndForceWrite.Length == 2 &&
+                            (info = controlInfoAndForceWrite[0] as SketchViewSetControlInfo) != null && controlInfoAndForceWrite[1] is bool)
                         {
                             // Controls whose id contains the switching suffix go through the
                             // set-aware write. All others use the plain write.
                             if (info.Id.Contains(SwitchingParameterSuffix))
                             {
-                                response.Result = WriteEditModeValueSet(info, (bool)value[1]);
+                                response.Result = WriteEditModeValueSet(info, (bool)controlInfoAndForceWrite[1]);
                             }
                             else
                             {
-                                response.Result = WriteEditedValue(info, (bool)value[1]);
+                                response.Result = WriteEditedValue(info, (bool)controlInfoAndForceWrite[1]);
                             }
                         }
                         break;
@@ -1471,10 +1470,9 @@ namespace RalviTra
                     //Display safety popup
                     case "DisplaySafetyDialogBox":
                         object[] dialogArgs = arguments as object[];
-                        object[] dialogParams = dialogArgs;
-                        if (dialogArgs != null && dialogParams.Length == 3)
+                        if (dialogArgs != null && dialogArgs.Length == 3)
                         {
-                            response.Result = this.DisplaySafetyDialogBox(dialogParams);
+                            response.Result = this.DisplaySafetyDialogBox(dialogArgs);
                         }
                         break;
 
@@ -1485,8 +1483,7 @@ namespace RalviTra
                         ShowDialog(dialogPanelId);
                         break;
                     case "MessageDialogg":
-                        var messageDialogParams = arguments as object[];
-                        object[] messageDialogArgs = messageDialogParams;
+                        object[] messageDialogArgs = arguments as object[];
                         if (messageDialogArgs == null || messageDialogArgs.Length != 2)
                             break;
                         if (!(messageDialogArgs[0] is MsgConf) || !(messageDialogArgs[1] is List<string>))
@@ -1713,7 +1710,7 @@ namespace RalviTra
             {
                 // The action buttons are shown only when the drive is synchronized and the
                 // presenter is in direct mode.
-                value = (attribute.AsString() == SynchronizedYes.ToString());
+                value = (attribute.AsString() == SynchronizedYes);
                 value = value && _isDirectMode;
             }
 
@@ -1775,7 +1772,7 @@ namespace RalviTra
             if (PanelId == null)
                 return null;
             // The dialog is given two placeholder objects as its arguments.
-            return ((FunctionsManagerBrick)this.kernel.ElementsProvider.GetElements<FunctionsManagerBrick>()[0]).DisplayComplexDialogBox(PanelId, new object[] { new object(), new object() });
+            return this.kernel.ElementsProvider.GetElements<FunctionsManagerBrick>()[0].DisplayComplexDialogBox(PanelId, new object[] { new object(), new object() });
         }
 
 

@@ -32,8 +32,8 @@ namespace RalviTra
             {
                 ipValue = value;
                 List<string> ipParts = new List<string>();
-                string[] info = this.ipValue.Split('.');
-                ipParts.AddRange(info);
+                string[] ipChunks = this.ipValue.Split('.');
+                ipParts.AddRange(ipChunks);
                 IpValues = ipParts;
             }
         }
@@ -225,7 +225,7 @@ namespace RalviTra
         {
             // An unknown code gives -1 and the method returns null without changing anything.
             int index = ParamIndexByCode(code);
-            if (index >= 0 && index < 4)
+            if (index >= 0 && index < Count)
             {
                 // The string value is stored as given, with no range check.
                 paramValues[index] = changedValue;
