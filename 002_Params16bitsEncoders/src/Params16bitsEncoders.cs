@@ -101,9 +101,9 @@ namespace Params16bitsEncoders
                     ParametersManagerBrick envPm = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(EXTRADATAPM);
                     if (DowngradedCom(envPm))
                     {
-                        string dowgradedMode = DowngradedMode(envPm);
+                        string downgradedMode = DowngradedMode(envPm);
 
-                        switch (dowgradedMode)
+                        switch (downgradedMode)
                         {
                             // The device sent more parameters than the file defines; the extra
                             // ones are ignored on write.
