@@ -9,7 +9,7 @@ namespace ATV320DriveV1DeviceServices.Common
     /// </summary>
     class ATV320GetFunctionsIdToHideOrShow : SynchronousService
     {
-        IDeviceBrick systemDevice;
+        IDeviceBrick device;
 
         public ATV320GetFunctionsIdToHideOrShow(ArchitectureLayer.Architecture.IArchitectureElement serviceOwner)
             : base("GetFunctionsIdToHideOrShow", (IServiceOwner)serviceOwner)
@@ -17,7 +17,7 @@ namespace ATV320DriveV1DeviceServices.Common
             IDeviceBrick currentDevice = serviceOwner as IDeviceBrick;
             if (currentDevice != null)
             {
-                systemDevice = currentDevice;
+                device = currentDevice;
             }
         }
 
