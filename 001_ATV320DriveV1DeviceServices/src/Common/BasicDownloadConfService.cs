@@ -3,10 +3,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime. InteropServices;
-using System. Threading;
-using ArchitectureLayer. Services;
-using ArchitectureLayer. Services.ServicesValuesTypes;
+using System.Runtime.InteropServices;
+using System.Threading;
+using ArchitectureLayer.Services;
+using ArchitectureLayer.Services.ServicesValuesTypes;
 using ATV320DriveV1DeviceServices.Common.CompatibilityDialogBoxes;
 using ATV320DriveV1DeviceServices.Upload;
 using DD.FM.Architecture;
@@ -60,15 +60,15 @@ namespace ATV320DriveV1DeviceServices.Common
 
         #region Attributes
 
-        private readonly string serviceId = string. Empty;
+        private readonly string serviceId = string.Empty;
 
         protected ParametersManager.Architecture.ParametersManagerBrick environmentPm;
         private const string currentUCPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#CurrentUC";
         private const string firmwarePath = "MDL#Topology|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_Firmware Version";
-        protected ParametersManager.Valorizations.Attributes. IAttribute currentUCAttribute;
+        protected ParametersManager.Valorizations.Attributes.IAttribute currentUCAttribute;
         private ParametersManager.Valorizations.Attributes.IAttribute firmwareVersionAttribute;
         protected string actId;
-        private ParametersManager.Valorizations. Parameters.IParameter scsParam;
+        private ParametersManager.Valorizations.Parameters.IParameter scsParam;
 
         private const string _TransferInterruptionDangerScreenGuiId = "TransferInterruptionDangerScreen";
 
@@ -109,7 +109,7 @@ namespace ATV320DriveV1DeviceServices.Common
                 var currentUCParameter = systemDeviceBrick.ExtraDataParametersManager.GetElement(currentUCPath) ;
                 if (currentUCParameter is ParametersManager.Valorizations.Attributes.IAttribute)
                 {
-                    currentUCAttribute = (ParametersManager.Valorizations. Attributes.IAttribute)currentUCParameter;
+                    currentUCAttribute = (ParametersManager.Valorizations.Attributes.IAttribute)currentUCParameter;
                 }
                 firmwareVersionAttribute = systemDeviceBrick.ParametersManager.GetElement(firmwarePath) as ParametersManager.Valorizations.Attributes.IAttribute;
             }
@@ -195,7 +195,7 @@ namespace ATV320DriveV1DeviceServices.Common
             // Returns an empty string, not null, when the element is missing or is not an
             // attribute.
             var downgradedModeParameter = systemDeviceBrick.ExtraDataParametersManager.GetElement(DOWNGRADEDMODEPATH);
-            if (downgradedModeParameter is ParametersManager.Valorizations. Attributes.IAttribute)
+            if (downgradedModeParameter is ParametersManager.Valorizations.Attributes.IAttribute)
             {
                 attrib = (ParametersManager.Valorizations.Attributes.IAttribute)downgradedModeParameter;
             }
