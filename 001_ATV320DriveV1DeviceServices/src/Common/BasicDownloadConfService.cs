@@ -366,9 +366,9 @@ namespace ATV320DriveV1DeviceServices.Common
             var nbFileProcessing = (uint)fileIds.Count;
             NotifyProgress(title, 100, 0);
 
-            bool DownloadFiles = OpenSystemForDownload(deviceIdList, deviceAddress_m, actId);
+            bool systemOpened = OpenSystemForDownload(deviceIdList, deviceAddress_m, actId);
             
-            if (DownloadFiles == true)
+            if (systemOpened == true)
             {
                 // Progress positions start at VSPE_INDEX rather than zero and advance once per
                 // file, even when a file is skipped, so the reported position tracks the file's
@@ -431,11 +431,11 @@ namespace ATV320DriveV1DeviceServices.Common
                 // written, so those writes run in a session separate from the file transfer.
                 CloseSystem(actId);
                 //opening session again
-                DownloadFiles = OpenSystemForDownload(deviceIdList, deviceAddress_m, actId);
+                systemOpened = OpenSystemForDownload(deviceIdList, deviceAddress_m, actId);
 
                 // Parameter writing only happens when every file transfer succeeded and the second
                 // session opened; otherwise only the final progress and close below run.
-                if (statut && DownloadFiles)
+                if (statut && systemOpened)
                 {
                     NotifyProgress(title, 100, 80);
                     var settingsParametersInOtherFilesGroup =
