@@ -126,10 +126,10 @@ namespace ATV320DriveV1DeviceServices.Common
                     currentUCAttribute = tmpattribute;
                 }
 
-                var tmpattribute2 = systemDeviceBrick.ExtraDataParametersManager.GetAttribute(CURRENTOPERATION_LABEL) as StringAttribute;
-                if (tmpattribute2 != null)
+                var operationLabelAttribute = systemDeviceBrick.ExtraDataParametersManager.GetAttribute(CURRENTOPERATION_LABEL) as StringAttribute;
+                if (operationLabelAttribute != null)
                 {
-                    currentOperationLabelAttribute = tmpattribute2;
+                    currentOperationLabelAttribute = operationLabelAttribute;
                 }
             }
         }
