@@ -113,14 +113,14 @@ namespace ATV320SystemServices.Common
             ListOfStringsAttribute listOfStringsAttribute = this.topologyPM.GetAttribute("MDL#Topology|CFG#System_Current|CFG#Drive_Current|ATB#DeviceModuleToLoad") as ListOfStringsAttribute;
             if (listOfStringsAttribute != null)
             {
-                String nVG_MODEL_PATH = ((String)listOfStringsAttribute.AsList()[0]).Replace("data\\Drive.V", "");
-                if (this.uInt16AttributeForConversion.ChangeFromString(null, nVG_MODEL_PATH))
+                String modelVersionText = ((String)listOfStringsAttribute.AsList()[0]).Replace("data\\Drive.V", "");
+                if (this.uInt16AttributeForConversion.ChangeFromString(null, modelVersionText))
                 {
-                    UInt16 num = (UInt16)this.uInt16AttributeForConversion.AsObject();
-                    if ((int)num > 0)
+                    UInt16 modelVersion = (UInt16)this.uInt16AttributeForConversion.AsObject();
+                    if (modelVersion > 0)
                     {
                         // Writes the decremented value back so the read below returns it.
-                        this.uInt16AttributeForConversion.ChangeFrom(null, (int)(num - 1));
+                        this.uInt16AttributeForConversion.ChangeFrom(null, modelVersion - 1);
                     }
                     result += (UInt16)this.uInt16AttributeForConversion.AsObject();
                 }

@@ -112,13 +112,13 @@ namespace ATV320SystemServices.Common
             ListOfStringsAttribute listOfStringsAttribute = this.topologyPM.GetAttribute("MDL#Topology|CFG#System_Current|CFG#Drive_Current|ATB#DeviceModuleToLoad") as ListOfStringsAttribute;
             if (listOfStringsAttribute != null)
             {
-                String nVG_MODEL_PATH = ((String)listOfStringsAttribute.AsList()[0]).Replace("data\\Drive.V", "");
-                if (this.uInt16AttributeForConversion.ChangeFromString(null, nVG_MODEL_PATH))
+                String modelVersionText = ((String)listOfStringsAttribute.AsList()[0]).Replace("data\\Drive.V", "");
+                if (this.uInt16AttributeForConversion.ChangeFromString(null, modelVersionText))
                 {
-                    UInt16 num = (UInt16)this.uInt16AttributeForConversion.AsObject();
-                    if ((int)num > 0)
+                    UInt16 modelVersion = (UInt16)this.uInt16AttributeForConversion.AsObject();
+                    if (modelVersion > 0)
                     {
-                        this.uInt16AttributeForConversion.ChangeFrom(null, (int)(num - 1));
+                        this.uInt16AttributeForConversion.ChangeFrom(null, modelVersion - 1);
                     }
                     input += this.uInt16AttributeForConversion.AsHexString();
                     input = input.Substring(input.Length - 4);
