@@ -93,8 +93,8 @@ namespace ATV320SystemServices.Common
             UInt16 result = 0;
 
             String buildPath = PATH_PREFIX + dataId;
-            String e = this.topologyPM.GetAttribute(buildPath).AsString();
-            if (this.uInt16AttributeForConversion.ChangeFromString(null, e))
+            String value = this.topologyPM.GetAttribute(buildPath).AsString();
+            if (this.uInt16AttributeForConversion.ChangeFromString(null, value))
             {
                 result = (UInt16)this.uInt16AttributeForConversion.AsObject();
             }

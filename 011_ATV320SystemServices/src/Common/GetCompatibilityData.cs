@@ -147,8 +147,8 @@ namespace ATV320SystemServices.Common
             string result = "0000";
 
             String buildPath = PATH_PREFIX + dataId;
-            String e = this.topologyPM.GetAttribute(buildPath).AsString();
-            if (this.uInt16AttributeForConversion.ChangeFromString(null, e))
+            String value = this.topologyPM.GetAttribute(buildPath).AsString();
+            if (this.uInt16AttributeForConversion.ChangeFromString(null, value))
             {
                 result += this.uInt16AttributeForConversion.AsHexString();
             }
