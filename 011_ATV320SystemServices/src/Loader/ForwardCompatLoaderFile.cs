@@ -47,7 +47,7 @@ namespace ATV320SystemServices.src.Loader
             if (userData != null && userData.Length > 0)
             {
                 this.lblOldVersion.Text = userData[0].ToString();
-                this.label4.Text = string.Format(this.label4.Text, (object)userData[0]);
+                this.label4.Text = string.Format(this.label4.Text, userData[0]);
             }
             base.SetUserData(userData);
         }
