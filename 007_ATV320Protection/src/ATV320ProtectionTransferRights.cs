@@ -71,7 +71,7 @@ namespace ATV320Protection
             this.parameterManager = this.deviceBrick.ParametersManager;
             // The function manager is looked up by a fixed element id and is used for every dialog
             // this service shows.
-            this.functionManager = ((ArchitectureElement)this.deviceBrick).Kernel.ElementsProvider.GetElement<FunctionsManagerBrick>("ATV320#FunctionModule#FunctionModule.DD.UserFunctions");
+            this.functionManager = this.deviceBrick.Kernel.ElementsProvider.GetElement<FunctionsManagerBrick>("ATV320#FunctionModule#FunctionModule.DD.UserFunctions");
             this.protectionManager = new ATV320ProtectionManager(this.deviceBrick);
         }
 
