@@ -51,7 +51,7 @@ namespace ATV320Interpreter
             ushort pn2Value, ushort o1ctValue, ushort o1cgValue, ushort ctvuValue,
             ushort prtValue)
         {
-            bool b = false;
+            bool initialized = false;
             try
             {
                 lock (AccessLock)
@@ -137,13 +137,13 @@ namespace ATV320Interpreter
                                 // each parameter through the dictionary while it runs.
                                 List<string> lMnemo = new List<string>(m_dicoParameterByMenmo.Keys);
                                 UpdateParametersProperties(true, lMnemo);
-                                b = true;
+                                initialized = true;
                             }
                         }
 
                         // Any failure after the wrapper is loaded releases the instance, the
                         // temporary file and the library handle.
-                        if (!b)
+                        if (!initialized)
                             FinalizePam();
                     }
                 }
@@ -154,7 +154,7 @@ namespace ATV320Interpreter
                 FinalizePam();
                 return false;
             }
-            return b;
+            return initialized;
         }
 
         /// <summary>
