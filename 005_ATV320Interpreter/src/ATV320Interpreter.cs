@@ -699,12 +699,12 @@ namespace ATV320Interpreter
                         {
                             if (nvalues > 0)
                             {
-                                short[] myArray = new short[nvalues];
+                                short[] possibleIndexes = new short[nvalues];
 
                                 // This call copies the unmanaged data to the managed array
-                                Marshal.Copy(ptrListValue, myArray, 0, nvalues);
+                                Marshal.Copy(ptrListValue, possibleIndexes, 0, nvalues);
 
-                                foreach (int iIndex in myArray)
+                                foreach (int iIndex in possibleIndexes)
                                 {
                                     SetOneListMnemonic(iIndex, param.Mnemo, ref sDicoName, ref dicoValues);
                                 }
