@@ -1089,7 +1089,6 @@ namespace ATV320Interpreter
         /// </summary>
         public string TransformRealValueToDisplayedValue(string sMnemo, int iRealValue)
         {
-            string sDispValue = string.Empty;
             decimal dValue = Convert.ToDecimal(iRealValue, CultureInfo.InvariantCulture);
             uint nbDecimal = GetParameterNumberOfDecimal(sMnemo);
             for (uint i = 0; i < nbDecimal; i++)
@@ -1231,8 +1230,6 @@ namespace ATV320Interpreter
                     case Parameter.enumType.NUMERICAL_TYPE:
                     case Parameter.enumType.MIXED_TYPE:
                         int MaxValue = GetNumericalParameterMaxValue(sMnemo);
-
-                        uint NumberOfDecimal = GetParameterNumberOfDecimal(sMnemo);
                         result = TransformRealValueToDisplayedValue(sMnemo, MaxValue);
                         break;
                     case Parameter.enumType.UNKNOWN_TYPE:
