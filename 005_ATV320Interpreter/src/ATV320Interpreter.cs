@@ -762,7 +762,7 @@ namespace ATV320Interpreter
             {
                 return (short)value;
             }
-            return (int)value;
+            return value;
         }
 
         /// <summary>
