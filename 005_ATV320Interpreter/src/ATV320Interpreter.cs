@@ -349,7 +349,6 @@ namespace ATV320Interpreter
             {
 
             }
-            allParamMnemos = null;
         }
 
         private List<string> RetrieveMnemoListFromString(string pBuffer)
