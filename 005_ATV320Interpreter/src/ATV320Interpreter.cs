@@ -51,7 +51,7 @@ namespace ATV320Interpreter
             ushort pn2Value, ushort o1ctValue, ushort o1cgValue, ushort ctvuValue,
             ushort prtValue)
         {
-            bool b = false;
+            bool initialized = false;
             try
             {
                 lock (AccessLock)
@@ -137,13 +137,13 @@ namespace ATV320Interpreter
                                 // each parameter through the dictionary while it runs.
                                 List<string> lMnemo = new List<string>(m_dicoParameterByMenmo.Keys);
                                 UpdateParametersProperties(true, lMnemo);
-                                b = true;
+                                initialized = true;
                             }
                         }
 
                         // Any failure after the wrapper is loaded releases the instance, the
                         // temporary file and the library handle.
-                        if (!b)
+                        if (!initialized)
                             FinalizePam();
                     }
                 }
@@ -154,7 +154,7 @@ namespace ATV320Interpreter
                 FinalizePam();
                 return false;
             }
-            return b;
+            return initialized;
         }
 
         /// <summary>
@@ -349,7 +349,6 @@ namespace ATV320Interpreter
             {
 
             }
-            allParamMnemos = null;
         }
 
         private List<string> RetrieveMnemoListFromString(string pBuffer)
@@ -699,12 +698,12 @@ namespace ATV320Interpreter
                         {
                             if (nvalues > 0)
                             {
-                                short[] myArray = new short[nvalues];
+                                short[] possibleIndexes = new short[nvalues];
 
                                 // This call copies the unmanaged data to the managed array
-                                Marshal.Copy(ptrListValue, myArray, 0, nvalues);
+                                Marshal.Copy(ptrListValue, possibleIndexes, 0, nvalues);
 
-                                foreach (int iIndex in myArray)
+                                foreach (int iIndex in possibleIndexes)
                                 {
                                     SetOneListMnemonic(iIndex, param.Mnemo, ref sDicoName, ref dicoValues);
                                 }
@@ -762,7 +761,7 @@ namespace ATV320Interpreter
             {
                 return (short)value;
             }
-            return (int)value;
+            return value;
         }
 
         /// <summary>
@@ -1089,7 +1088,6 @@ namespace ATV320Interpreter
         /// </summary>
         public string TransformRealValueToDisplayedValue(string sMnemo, int iRealValue)
         {
-            string sDispValue = string.Empty;
             decimal dValue = Convert.ToDecimal(iRealValue, CultureInfo.InvariantCulture);
             uint nbDecimal = GetParameterNumberOfDecimal(sMnemo);
             for (uint i = 0; i < nbDecimal; i++)
@@ -1231,8 +1229,6 @@ namespace ATV320Interpreter
                     case Parameter.enumType.NUMERICAL_TYPE:
                     case Parameter.enumType.MIXED_TYPE:
                         int MaxValue = GetNumericalParameterMaxValue(sMnemo);
-
-                        uint NumberOfDecimal = GetParameterNumberOfDecimal(sMnemo);
                         result = TransformRealValueToDisplayedValue(sMnemo, MaxValue);
                         break;
                     case Parameter.enumType.UNKNOWN_TYPE:
