@@ -512,20 +512,20 @@ namespace ATV320ParametersManager
         {
             ParameterSet result = ParameterSet.None;
 
-            bool cha1Enabled = IsChannelActive(cha1Attribute);
-            bool cha2Enabled = IsChannelActive(cha2Attribute);
-            bool cha1Active = IsChannelAssigned(cha1Attribute);
-            bool cha2Active = IsChannelAssigned(cha2Attribute);
+            bool cha1Active = IsChannelActive(cha1Attribute);
+            bool cha2Active = IsChannelActive(cha2Attribute);
+            bool cha1Assigned = IsChannelAssigned(cha1Attribute);
+            bool cha2Assigned = IsChannelAssigned(cha2Attribute);
 
             if (synchronizationAtt != null && string.Equals(synchronizationAtt.AsString(), SynchronizedYes))
             {
-                if (cha2Enabled && cha2Active)
+                if (cha2Active && cha2Assigned)
                 {
                     result = ParameterSet.Set3;
                 }
-                else if (cha1Active)
+                else if (cha1Assigned)
                 {
-                    result = cha1Enabled ? ParameterSet.Set2 : ParameterSet.Set1;
+                    result = cha1Active ? ParameterSet.Set2 : ParameterSet.Set1;
                 }
             }
 
