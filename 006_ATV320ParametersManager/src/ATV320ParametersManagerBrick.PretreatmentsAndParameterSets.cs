@@ -53,7 +53,7 @@ namespace ATV320ParametersManager
             StringAttribute currentOperationLabelAtt;
             SystemDeviceBrick mySystemDeviceBrick;
             ParametersManager.Valorizations.Model.IModel myModel;
-            IGroup mpGroup0;
+            IGroup parameterSwitchingGroup;
 
             if (envirModelApp != null)
             {
@@ -248,11 +248,11 @@ namespace ATV320ParametersManager
                     DisableConsistency();
                     // Update RAM_EEPROM value for parameters of RAM which are not monitored
 
-                    foreach (System.Collections.Generic.KeyValuePair<string, IParameter> s in GpOfRAM.dicoParamByMnemo)
+                    foreach (System.Collections.Generic.KeyValuePair<string, IParameter> mnemoParameter in GpOfRAM.dicoParamByMnemo)
                     {
-                        if (!monitoredParameters.Contains(s.Key))
+                        if (!monitoredParameters.Contains(mnemoParameter.Key))
                         {
-                            UpdateRAM_EPROMConfigParameter(s.Value);
+                            UpdateRAM_EPROMConfigParameter(mnemoParameter.Value);
                         }
                     }
 
@@ -355,10 +355,10 @@ namespace ATV320ParametersManager
                 }
             }
 
-            mpGroup0 = deviceModel.GetGroup("ParameterSwitchingGroup");
-            if (mpGroup0 != null)
+            parameterSwitchingGroup = deviceModel.GetGroup("ParameterSwitchingGroup");
+            if (parameterSwitchingGroup != null)
             {
-                object parameterSwitchingGroupParameters = mpGroup0.GetParameters();
+                object parameterSwitchingGroupParameters = parameterSwitchingGroup.GetParameters();
                 List<IParameter> parameterSwitchingGroupParameterList = parameterSwitchingGroupParameters as List<IParameter>;
 
                 if (parameterSwitchingGroupParameterList != null)
@@ -717,13 +717,13 @@ namespace ATV320ParametersManager
         private bool FrequencyThresholdExceeded(PMAttributes.IAttribute frequencyThresholdAttribute)
         {
             bool result = false;
-            string strValue1 = GetRawValueFromDisplayedValue(frhAttribute.AsDisplayedValue(), frhAttribute.Parent.Id);
-            string strValue2 = GetRawValueFromDisplayedValue(frequencyThresholdAttribute.AsDisplayedValue(), frequencyThresholdAttribute.Parent.Id);
-            int value1, value2;
+            string frequencyText = GetRawValueFromDisplayedValue(frhAttribute.AsDisplayedValue(), frhAttribute.Parent.Id);
+            string thresholdText = GetRawValueFromDisplayedValue(frequencyThresholdAttribute.AsDisplayedValue(), frequencyThresholdAttribute.Parent.Id);
+            int frequency, threshold;
 
-            if (motorRunningStatus != null && motorRunningStatus.AsBoolean() && int.TryParse(strValue1, NumberStyles.Integer, CultureInfo.InvariantCulture, out value1) && int.TryParse(strValue2, NumberStyles.Integer, CultureInfo.InvariantCulture, out value2))
+            if (motorRunningStatus != null && motorRunningStatus.AsBoolean() && int.TryParse(frequencyText, NumberStyles.Integer, CultureInfo.InvariantCulture, out frequency) && int.TryParse(thresholdText, NumberStyles.Integer, CultureInfo.InvariantCulture, out threshold))
             {
-                result = Math.Abs(value1) >= Math.Abs(value2);
+                result = Math.Abs(frequency) >= Math.Abs(threshold);
             }
             return result;
         }
