@@ -53,8 +53,8 @@ namespace ATV320ParametersManager
 		private bool IsOptionBoardSlotAUpdated()
 		{
 			bool isUpdated = false;
-			var O1CT1Value = ActiveGP.ps3Interpreter.GetParameterCurrentValue("O1CT");
-			if (O1CT1Value != GetIdentificationParameter("Drive_O1CT"))
+			var o1ctValue = ActiveGP.ps3Interpreter.GetParameterCurrentValue("O1CT");
+			if (o1ctValue != GetIdentificationParameter("Drive_O1CT"))
 			{
 				isUpdated = true;
 			}
@@ -419,9 +419,9 @@ namespace ATV320ParametersManager
 				// sets obSlotChanged to true, never back to false.
 				if (ParamId == "O1CT" || ParamId == "O2CT")
 				{
-					var O1CT1Value = ActiveGP.ps3Interpreter.GetParameterCurrentValue(ParamId);
+					var currentValue = ActiveGP.ps3Interpreter.GetParameterCurrentValue(ParamId);
 
-					if (O1CT1Value != GetIdentificationParameter("Drive_" + ParamId))
+					if (currentValue != GetIdentificationParameter("Drive_" + ParamId))
 					{
 						this.obSlotChanged = true;
 					}
@@ -588,12 +588,12 @@ namespace ATV320ParametersManager
 					rollingAttrib.ChangeFrom(this, true);
 				SystemDeviceBrick sysDevice = (SystemDeviceBrick)systemDevice;
 				IAttribute state = sysDevice.extraDataParametersManager.GetAttribute(@"MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#EditingMode");
-				var state1 = state.AsObject();
+				var previousEditingMode = state.AsObject();
 				string UCPath = currentUCAttribute.AsString();
 				bool operatorModeEnabled = false;
 				// Editing mode is forced off only when the use case is not one of the three
 				// connect/load paths and continue-in-locked-mode is set to false. The old value is
-				// kept in state1 so it can be restored afterwards.
+				// kept in previousEditingMode so it can be restored afterwards.
 				if (!UCPath.EndsWith(CONNECT_FROM_OFFLINE_PROJECT) && !UCPath.EndsWith(CONNECT_FROM_HOME_PAGE) && !UCPath.EndsWith(LOAD_FROM_DEVICE) && continueInLockedModeAttribute != null && !continueInLockedModeAttribute.AsBoolean())
 				{
 						state.ChangeFrom(this, false);
@@ -625,14 +625,13 @@ namespace ATV320ParametersManager
 				bool isSynchronizedWithDrive = ((synchronizationAtt != null) && (string.Equals(synchronizationAtt.AsString(), SynchronizedYes)));
 
 				IList<ParametersManager.Valorizations.Parameters.IParameter> updateList = deviceModel?.GetGroup("ParameterValuesToUpdateFromDrive")?.GetParameters();
-				IList<ParametersManager.Valorizations.Parameters.IParameter> temp = deviceModel?.GetGroup("PostUploadParametersGroup")?.GetParameters();
-				((List<ParametersManager.Valorizations.Parameters.IParameter>)updateList)?.AddRange(temp);
+				IList<ParametersManager.Valorizations.Parameters.IParameter> postUploadParameters = deviceModel?.GetGroup("PostUploadParametersGroup")?.GetParameters();
+				((List<ParametersManager.Valorizations.Parameters.IParameter>)updateList)?.AddRange(postUploadParameters);
 
 				if (confModeAttribute != null && confModeAttribute.AsString().Equals("MULTIMOTOR") && isSynchronizedWithDrive && sysDevice.SynchronousServiceExists("ReadMultiMotorParameterService"))
 				{
 					sysDevice.ExecuteSynchronousDeviceService("ReadMultiMotorParameterService", updateList?.ToArray());
 				}
-				ParametersManager.Architecture.ParametersManagerBrick PMModel = this.kernel.ElementsProvider.GetElement<ParametersManager.Architecture.ParametersManagerBrick>(MODEL_PATH);
 
 				foreach (ParametersManager.Valorizations.Parameters.IParameter param in this.RamConfiguration.GetParameters())
 				{
@@ -668,7 +667,7 @@ namespace ATV320ParametersManager
 					// not chosen in the meantime.
 					if (!(state.AsBoolean()) && !isItContinueInLockedMode)
 					{
-						state.ChangeFrom(this, state1);
+						state.ChangeFrom(this, previousEditingMode);
 					}
 
 					DisplayConfigurationChangeWarning();
