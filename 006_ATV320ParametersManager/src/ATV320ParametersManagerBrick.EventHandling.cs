@@ -139,7 +139,6 @@ namespace ATV320ParametersManager
         private IAttribute GetAttributeOfParameterFromActiveConf(string parameterId, string attributeId)
         {
 
-            bool isSyncSucced = synchronizationAtt != null && string.Equals(synchronizationAtt.AsString(), SynchronizedYes);
             return GetAttributeOfParameterFromRAM(parameterId, attributeId);
         }
         #endregion Internal methods
@@ -374,15 +373,15 @@ namespace ATV320ParametersManager
             // method again. It is reattached at the end on every path.
             editingMode.ValueChanged -= editingMode_ValueChanged;
 
-            var statusdec = motorRunningStatus.AsBoolean();
-            var dc = currentDCInjection.AsBoolean();
+            var motorRunning = motorRunningStatus.AsBoolean();
+            var dcInjection = currentDCInjection.AsBoolean();
 
             // Gating off is on when the motor is running or DC injection is active. For example,
             // running false with DC injection true gives true. The mutable parameters are only
             // rewritten when this combined state actually changes.
-            if (!(gatingOffActivated == (statusdec | dc)))
+            if (!(gatingOffActivated == (motorRunning | dcInjection)))
             {
-                gatingOffActivated = statusdec | dc;
+                gatingOffActivated = motorRunning | dcInjection;
                 if (provider != null)
                 {
                     if (currentOperationLabelAttribute != null)
