@@ -547,22 +547,22 @@ namespace ATV320ParametersManager
 
         private void RemoveTDCGroup()
         {
-            IGroup group_1 = deviceModel?.GetGroup("V0_MenuFonctionsApplicatives");
-            IGroup group_2 = deviceModel?.GetGroup("VV13_MenuTimeDelayControl");
-            if (group_1 != null && group_2 != null)
-                 group_1.RemoveSubGroup(group_2.Id);
+            IGroup applicativeFunctionsMenuGroup = deviceModel?.GetGroup("V0_MenuFonctionsApplicatives");
+            IGroup tdcMenuGroup = deviceModel?.GetGroup("VV13_MenuTimeDelayControl");
+            if (applicativeFunctionsMenuGroup != null && tdcMenuGroup != null)
+                 applicativeFunctionsMenuGroup.RemoveSubGroup(tdcMenuGroup.Id);
 
-            IGroup group_3 = deviceModel?.GetGroup("ParametersListDataSources.TVPS3.Settings");
-            if (group_3 != null && group_2 != null)
+            IGroup settingsGroup = deviceModel?.GetGroup("ParametersListDataSources.TVPS3.Settings");
+            if (settingsGroup != null && tdcMenuGroup != null)
             {
-                foreach (var jobject in group_2.GetParametersByLocalId())
+                foreach (var localIdParameter in tdcMenuGroup.GetParametersByLocalId())
                 {
                     // DEC stays in the settings list when the time delay control menu is hidden.
                     // Every other parameter of the group loses its modified flag and is removed.
-                    if(jobject.Value.Id != "DEC")
+                    if(localIdParameter.Value.Id != "DEC")
                     {
-                        RamConfiguration.GetParameter(jobject.Value.Id).GetAttribute(_ATTRIBUTE_VALUE).GetProperty(_PROPERTY_MODIFIEDFS).ChangeFrom(this, false);
-                        group_3.RemoveParameter(jobject.Key);
+                        RamConfiguration.GetParameter(localIdParameter.Value.Id).GetAttribute(_ATTRIBUTE_VALUE).GetProperty(_PROPERTY_MODIFIEDFS).ChangeFrom(this, false);
+                        settingsGroup.RemoveParameter(localIdParameter.Key);
                     }                  
                 }
             }
@@ -570,75 +570,75 @@ namespace ATV320ParametersManager
 
         private void AddTDCGroup()
         {
-            IGroup group_1 = deviceModel?.GetGroup("V0_MenuFonctionsApplicatives");
-            IGroup group_2 = deviceModel?.GetGroup("VV13_MenuTimeDelayControl");
-            if (group_1 != null && group_2 != null)
-                group_1.AddSubGroup(group_2);
+            IGroup applicativeFunctionsMenuGroup = deviceModel?.GetGroup("V0_MenuFonctionsApplicatives");
+            IGroup tdcMenuGroup = deviceModel?.GetGroup("VV13_MenuTimeDelayControl");
+            if (applicativeFunctionsMenuGroup != null && tdcMenuGroup != null)
+                applicativeFunctionsMenuGroup.AddSubGroup(tdcMenuGroup);
 
-            IGroup group_3 = deviceModel?.GetGroup("ParametersListDataSources.TVPS3.Settings");
-            if (group_3 != null && group_2 != null)
+            IGroup settingsGroup = deviceModel?.GetGroup("ParametersListDataSources.TVPS3.Settings");
+            if (settingsGroup != null && tdcMenuGroup != null)
             {
-                foreach (var jobject in group_2.GetParametersByLocalId())
+                foreach (var localIdParameter in tdcMenuGroup.GetParametersByLocalId())
                 {
-                    IExtendedAttribute att1 = RamConfiguration.GetParameter(jobject.Value.Id).GetAttribute(_ATTRIBUTE_VALUE);
-                    IExtendedAttribute att2 = RamConfiguration.GetParameter(jobject.Value.Id).GetAttribute("FactoryValue");
+                    IExtendedAttribute valueAttribute = RamConfiguration.GetParameter(localIdParameter.Value.Id).GetAttribute(_ATTRIBUTE_VALUE);
+                    IExtendedAttribute factoryValueAttribute = RamConfiguration.GetParameter(localIdParameter.Value.Id).GetAttribute("FactoryValue");
                     // A parameter shown again is marked modified-from-factory only when its
                     // current value differs from its factory value.
-                    if (att1.AsString() != att2.AsString())
+                    if (valueAttribute.AsString() != factoryValueAttribute.AsString())
                     {
-                        att1.GetProperty(_PROPERTY_MODIFIEDFS).ChangeFrom(this, true);
+                        valueAttribute.GetProperty(_PROPERTY_MODIFIEDFS).ChangeFrom(this, true);
                     }
-                    group_3.AddParameter(jobject.Value, jobject.Key);
+                    settingsGroup.AddParameter(localIdParameter.Value, localIdParameter.Key);
                 }
             }
         }
 
         private void AddMBOGroup()
         {
-            IGroup group_1 = deviceModel?.GetGroup("V0_MenuInputOuput");
-            IGroup group_2 = deviceModel?.GetGroup("V0_Mbo");
-            IGroup group_3 = deviceModel?.GetGroup("ParametersListDataSources.TVPS3.Settings");
+            IGroup inputOutputMenuGroup = deviceModel?.GetGroup("V0_MenuInputOuput");
+            IGroup mboGroup = deviceModel?.GetGroup("V0_Mbo");
+            IGroup settingsGroup = deviceModel?.GetGroup("ParametersListDataSources.TVPS3.Settings");
 
-            if (group_3 != null && group_2 != null && group_1 != null)
+            if (settingsGroup != null && mboGroup != null && inputOutputMenuGroup != null)
             {
-                foreach (var jobject in group_2.GetParametersByLocalId())
+                foreach (var localIdParameter in mboGroup.GetParametersByLocalId())
                 {
                     // Presence is checked by local id first, so calling this twice does not add a
                     // parameter twice.
-                    if (!group_1.GetParametersByLocalId().ContainsKey(jobject.Key))
+                    if (!inputOutputMenuGroup.GetParametersByLocalId().ContainsKey(localIdParameter.Key))
                     {
-                        group_1.AddParameter(jobject.Value, jobject.Key);
+                        inputOutputMenuGroup.AddParameter(localIdParameter.Value, localIdParameter.Key);
                     }
-                    IExtendedAttribute att1 = RamConfiguration.GetParameter(jobject.Value.Id).GetAttribute(_ATTRIBUTE_VALUE);
-                    IExtendedAttribute att2 = RamConfiguration.GetParameter(jobject.Value.Id).GetAttribute("FactoryValue");
-                    if (att1.AsString() != att2.AsString())
+                    IExtendedAttribute valueAttribute = RamConfiguration.GetParameter(localIdParameter.Value.Id).GetAttribute(_ATTRIBUTE_VALUE);
+                    IExtendedAttribute factoryValueAttribute = RamConfiguration.GetParameter(localIdParameter.Value.Id).GetAttribute("FactoryValue");
+                    if (valueAttribute.AsString() != factoryValueAttribute.AsString())
                     {
-                        att1.GetProperty(_PROPERTY_MODIFIEDFS).ChangeFrom(this, true);
+                        valueAttribute.GetProperty(_PROPERTY_MODIFIEDFS).ChangeFrom(this, true);
                     }
-                    if (!group_3.GetParametersByLocalId().ContainsKey(jobject.Key))
-                        group_3.AddParameter(jobject.Value, jobject.Key);
+                    if (!settingsGroup.GetParametersByLocalId().ContainsKey(localIdParameter.Key))
+                        settingsGroup.AddParameter(localIdParameter.Value, localIdParameter.Key);
                 }
             }
         }
         private void RemoveMBOGroup()
         {
-            IGroup group_1 = deviceModel?.GetGroup("V0_MenuInputOuput");
-            IGroup group_2 = deviceModel?.GetGroup("V0_Mbo");
-            IGroup group_3 = deviceModel?.GetGroup("ParametersListDataSources.TVPS3.Settings");
+            IGroup inputOutputMenuGroup = deviceModel?.GetGroup("V0_MenuInputOuput");
+            IGroup mboGroup = deviceModel?.GetGroup("V0_Mbo");
+            IGroup settingsGroup = deviceModel?.GetGroup("ParametersListDataSources.TVPS3.Settings");
 
-            if (group_3 != null && group_2 != null && group_1 != null)
+            if (settingsGroup != null && mboGroup != null && inputOutputMenuGroup != null)
             {
-                foreach (var jobject in group_2.GetParametersByLocalId())
+                foreach (var localIdParameter in mboGroup.GetParametersByLocalId())
                 {
-                    if (group_1.GetParametersByLocalId().ContainsKey(jobject.Key))
+                    if (inputOutputMenuGroup.GetParametersByLocalId().ContainsKey(localIdParameter.Key))
                     {
-                        group_1.RemoveParameter(jobject.Key);
+                        inputOutputMenuGroup.RemoveParameter(localIdParameter.Key);
                     }
                     // The modified flag is cleared before removal, so hidden parameters do not
                     // count as changed from factory.
-                    RamConfiguration.GetParameter(jobject.Value.Id).GetAttribute(_ATTRIBUTE_VALUE).GetProperty(_PROPERTY_MODIFIEDFS).ChangeFrom(this, false);
-                    var toto = group_3.GetParametersByLocalId().FirstOrDefault(x => x.Key == jobject.Key).Key;
-                    group_3.RemoveParameter(toto);
+                    RamConfiguration.GetParameter(localIdParameter.Value.Id).GetAttribute(_ATTRIBUTE_VALUE).GetProperty(_PROPERTY_MODIFIEDFS).ChangeFrom(this, false);
+                    var localId = settingsGroup.GetParametersByLocalId().FirstOrDefault(x => x.Key == localIdParameter.Key).Key;
+                    settingsGroup.RemoveParameter(localId);
                     
                 }
             }
