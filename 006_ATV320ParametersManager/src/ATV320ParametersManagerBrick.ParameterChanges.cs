@@ -152,8 +152,8 @@ namespace ATV320ParametersManager
             lock (LockAccess)
             {
                 GP.ps3Interpreter.ResetToFactorySettings();
-                List<string> params_ = new List<string>(GP.dicoParamMnemoByAttValue.Values);
-                UpdateParameters(this, params_, GP);
+                List<string> mnemos = new List<string>(GP.dicoParamMnemoByAttValue.Values);
+                UpdateParameters(this, mnemos, GP);
                 // Reinitialize of the custom menu
                 if (deviceModel != null)
                 {
@@ -238,7 +238,7 @@ namespace ATV320ParametersManager
         /// Returns the code of the first GP whose possible values contain the displayed text, and
         /// -1 when none match or the parent is not a configuration.
         /// </summary>
-        public int GetNumericValueForEnumCode(string displayedVale, IParameter parameter)
+        public int GetNumericValueForEnumCode(string displayedValue, IParameter parameter)
         {
             int returnValue = -1;
             if (parameter.Parent is IConfiguration)
@@ -254,12 +254,12 @@ namespace ATV320ParametersManager
                         {
                             IATV320Interpreter interpreter = GP.ps3Interpreter;
                             Dictionary<int, string> dicoValues = interpreter.GetParameterPossibleValues(parameter.Id);
-                            if (dicoValues.ContainsValue(displayedVale))
+                            if (dicoValues.ContainsValue(displayedValue))
                             {
                                 // Find the key corresponding to the value 
                                 foreach (var keyValues in dicoValues)
                                 {
-                                    if (keyValues.Value == displayedVale)
+                                    if (keyValues.Value == displayedValue)
                                     {
                                         returnValue = keyValues.Key;
                                         return returnValue;
@@ -534,7 +534,7 @@ namespace ATV320ParametersManager
                         if (((IElement)parameter).Id.StartsWith("OCA") || ((IElement)parameter).Id.StartsWith("OMA") || ((IElement)parameter).Id.Equals("IOSA"))
                         {
                             // AR27628 - FDT Integration for loading and unloading parameter values to PowerSuite
-                            IAttribute att = ((DD.SysDev.Architecture.IDeviceBrick)systemDevice).ExtraDataParametersManager.GetAttribute(procParamModifiedAttributePath) as IAttribute;
+                            IAttribute att = ((DD.SysDev.Architecture.IDeviceBrick)systemDevice).ExtraDataParametersManager.GetAttribute(procParamModifiedAttributePath);
                             if (att != null)
                                 att.ChangeFrom(this,"true");
 
@@ -703,7 +703,7 @@ namespace ATV320ParametersManager
                         // base 2 conversion expects; for example bits 0 and 1 set with all others
                         // clear give "0000000000000011", which is 3.
                         Array.Reverse(charValue);
-                        long currentVal = Convert.ToInt64(new string(charValue).ToString(), 2);
+                        long currentVal = Convert.ToInt64(new string(charValue), 2);
                         // The "editing" flag is raised around the write so that handlers watching
                         // the combined parameter can tell this update is a recomputation from its
                         // bits. isEditing is dereferenced without a null check, so the combined
@@ -743,12 +743,12 @@ namespace ATV320ParametersManager
                 if (UFValue != null)
                     UFValue.ChangeFrom(this, charValue[i].ToString());
 
-                IExtendedAttribute value2 = BRHparameter?.GetAttribute(_ATTRIBUTE_VALUE);
-                IAttribute ModifiedFS = value2?.GetProperty(_PROPERTY_MODIFIEDFS);
+                IExtendedAttribute valueAttribute = BRHparameter?.GetAttribute(_ATTRIBUTE_VALUE);
+                IAttribute ModifiedFS = valueAttribute?.GetProperty(_PROPERTY_MODIFIEDFS);
                 // The modified-from-factory flag is set only when the bit's current value differs
                 // from its new user factory value; otherwise, including when either attribute is
                 // missing, it is cleared.
-                if (UFValue != null && value2 != null && UFValue.AsString() != value2.AsString())
+                if (UFValue != null && valueAttribute != null && UFValue.AsString() != valueAttribute.AsString())
                 {
                     if (ModifiedFS != null)
                     {
