@@ -199,13 +199,13 @@ namespace ATV320ParametersManager
                     || cnfsAttribute.AsString() == "NO") // modif request RM000219469
                 {
                     string targetId = String.Empty;
-                    bool singletargetId = false;
+                    bool isSingleMode = false;
 
                     // In SINGLE mode the target is never remapped to configuration 1 or 2, and
                     // motor values are not mirrored.
                     if (confModeAttribute.AsString().Equals("SINGLE"))
                     {
-                        singletargetId = true;
+                        isSingleMode = true;
                     }
 
                     bool isMotorRelated = false;
@@ -237,7 +237,7 @@ namespace ATV320ParametersManager
                         // String.Replace changes every '0' in the id. For example, "Cfg0User"
                         // becomes "Cfg1User" when CNFS is "CNF1". The common group is excluded
                         // from this remapping.
-                        if (targetId != _GP_CONF_COMMON && singletargetId == false)
+                        if (targetId != _GP_CONF_COMMON && isSingleMode == false)
                         {
                             if (cnfsAttribute.AsString() == "CNF1")
                             {
@@ -257,9 +257,9 @@ namespace ATV320ParametersManager
                     IConfiguration RamEmbeddedConfiguration = this.RamConfiguration;
                     string embeddedRamConfigId = RamEmbeddedConfiguration.Id;
                     IParameter paramRAMEmbedded = RamEmbeddedConfiguration.GetParameter(param.Id.ToString());
-                    IAttribute selectedConfigurationParameter = paramRAMEmbedded.GetAttribute(_ATTRIBUTE_VALUE0);
-                    IAttribute factoryConfigurationParameter = paramRAMEmbedded.GetAttribute(_ATTRIBUTE_VALUE1);
-                    IAttribute configurationParameter2 = paramRAMEmbedded.GetAttribute(_ATTRIBUTE_VALUE2);
+                    IAttribute value0Attribute = paramRAMEmbedded.GetAttribute(_ATTRIBUTE_VALUE0);
+                    IAttribute value1Attribute = paramRAMEmbedded.GetAttribute(_ATTRIBUTE_VALUE1);
+                    IAttribute value2Attribute = paramRAMEmbedded.GetAttribute(_ATTRIBUTE_VALUE2);
                     bool isGpOfMotorSupportsMultimotor = false;
                     if (confModeAttribute.AsString().Equals("MULTIMOTOR"))
                     {
@@ -271,73 +271,73 @@ namespace ATV320ParametersManager
                     // three slots as soon as one of them differs.
                     if (targetId == "Cfg0User" || targetId == "Cfg0Motor") // configuration 0
                     {
-                        if (selectedConfigurationParameter.AsObject().Equals(val) == false)
+                        if (value0Attribute.AsObject().Equals(val) == false)
                         {
-                            selectedConfigurationParameter.ChangeFrom(this, val);
+                            value0Attribute.ChangeFrom(this, val);
                         }
 
                         // In MULTI mode, as opposed to SINGLE or MULTIMOTOR, motor-related values
                         // are copied into all three slots so every configuration shares the same
                         // motor data. In MULTIMOTOR, each configuration keeps its own motor
                         // values.
-                        if (isMotorRelated && isGpOfMotorSupportsMultimotor == false && (singletargetId == false))
+                        if (isMotorRelated && isGpOfMotorSupportsMultimotor == false && (isSingleMode == false))
                         {
-                            if (factoryConfigurationParameter.AsObject().Equals(val) == false)
+                            if (value1Attribute.AsObject().Equals(val) == false)
                             {
-                                factoryConfigurationParameter.ChangeFrom(this, val);
+                                value1Attribute.ChangeFrom(this, val);
                             }
 
-                            if (configurationParameter2.AsObject().Equals(val) == false)
+                            if (value2Attribute.AsObject().Equals(val) == false)
                             {
-                                configurationParameter2.ChangeFrom(this, val);
+                                value2Attribute.ChangeFrom(this, val);
                             }
                         }
                     }
                     else if (targetId == "Cfg1User" || targetId == "Cfg1Motor") // configuration 1
                     {
-                        if (factoryConfigurationParameter.AsObject().Equals(val) == false)
+                        if (value1Attribute.AsObject().Equals(val) == false)
                         {
-                            factoryConfigurationParameter.ChangeFrom(this, val);
+                            value1Attribute.ChangeFrom(this, val);
                         }
 
-                        if (isMotorRelated && isGpOfMotorSupportsMultimotor == false && (singletargetId == false))
+                        if (isMotorRelated && isGpOfMotorSupportsMultimotor == false && (isSingleMode == false))
                         {
-                            if (selectedConfigurationParameter.AsObject().Equals(val) == false)
+                            if (value0Attribute.AsObject().Equals(val) == false)
                             {
-                                selectedConfigurationParameter.ChangeFrom(this, val);
+                                value0Attribute.ChangeFrom(this, val);
                             }
 
-                            if (configurationParameter2.AsObject().Equals(val) == false)
+                            if (value2Attribute.AsObject().Equals(val) == false)
                             {
-                                configurationParameter2.ChangeFrom(this, val);
+                                value2Attribute.ChangeFrom(this, val);
                             }
                         }
                     }
                     else if (targetId == "Cfg2User" || targetId == "Cfg2Motor") // configuration 2
                     {
-                        if (configurationParameter2.AsObject().Equals(val) == false)
+                        if (value2Attribute.AsObject().Equals(val) == false)
                         {
-                            configurationParameter2.ChangeFrom(this, val);
+                            value2Attribute.ChangeFrom(this, val);
                         }
 
-                        if (isMotorRelated && isGpOfMotorSupportsMultimotor == false && (singletargetId == false))
+                        if (isMotorRelated && isGpOfMotorSupportsMultimotor == false && (isSingleMode == false))
                         {
-                            if (selectedConfigurationParameter.AsObject().Equals(val) == false)
+                            if (value0Attribute.AsObject().Equals(val) == false)
                             {
-                                selectedConfigurationParameter.ChangeFrom(this, val);
+                                value0Attribute.ChangeFrom(this, val);
                             }
 
-                            if (factoryConfigurationParameter.AsObject().Equals(val) == false)
+                            if (value1Attribute.AsObject().Equals(val) == false)
                             {
-                                factoryConfigurationParameter.ChangeFrom(this, val);
+                                value1Attribute.ChangeFrom(this, val);
                             }
                         }
                     }
-                    else if (targetId == _GP_CONF_COMMON && (selectedConfigurationParameter.AsObject().Equals(val) == false || factoryConfigurationParameter.AsObject().Equals(val) == false || configurationParameter2.AsObject().Equals(val) == false)) // configuration common
+                    else if (targetId == _GP_CONF_COMMON && (value0Attribute.AsObject().Equals(val) == false || value1Attribute.AsObject().Equals(val) == false || value2Attribute.AsObject().Equals(val) == false)) // configuration common
                     {
-                        selectedConfigurationParameter.ChangeFrom(this, val);
-                        factoryConfigurationParameter.ChangeFrom(this, val);
-                        configurationParameter2.ChangeFrom(this, val);
+                        value0Attribute.ChangeFrom(this, val);
+                        value1Attribute.ChangeFrom(this, val);
+                        value2Attribute.ChangeFrom(this, val);
                     }
                 }
             }
