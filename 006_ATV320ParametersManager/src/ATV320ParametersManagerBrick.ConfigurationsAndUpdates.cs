@@ -212,7 +212,6 @@ namespace ATV320ParametersManager
 
                     if (param.GetAttribute(_ATTRIBUTE_VALUE0) != null)
                     {
-                        string temp = param.GetAttribute(_ATTRIBUTE_VALUE0).Path;
                         // The Value0 path must contain a '|' followed by a '#'. Otherwise the
                         // Split indexing throws. For example, "X|Y#Cfg0Motor" yields the group
                         // "Cfg0Motor".
@@ -250,13 +249,11 @@ namespace ATV320ParametersManager
                         }
                     }
 
-                    string configId = param.Id;
                     // Value0, Value1 and Value2 are used below as the slots for configurations 0,
                     // 1 and 2. The parameter must exist in the RAM configuration, or the
                     // GetAttribute calls throw.
                     IConfiguration RamEmbeddedConfiguration = this.RamConfiguration;
-                    string embeddedRamConfigId = RamEmbeddedConfiguration.Id;
-                    IParameter paramRAMEmbedded = RamEmbeddedConfiguration.GetParameter(param.Id.ToString());
+                    IParameter paramRAMEmbedded = RamEmbeddedConfiguration.GetParameter(param.Id);
                     IAttribute value0Attribute = paramRAMEmbedded.GetAttribute(_ATTRIBUTE_VALUE0);
                     IAttribute value1Attribute = paramRAMEmbedded.GetAttribute(_ATTRIBUTE_VALUE1);
                     IAttribute value2Attribute = paramRAMEmbedded.GetAttribute(_ATTRIBUTE_VALUE2);
