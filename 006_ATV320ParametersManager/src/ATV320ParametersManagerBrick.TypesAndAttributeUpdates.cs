@@ -402,13 +402,13 @@ namespace ATV320ParametersManager
                 {
                     tmpAtt.UpdateRange(range);
                 }
-                var tmpGenericValueAttribute = parameter.GetAttribute(RangeChangedAttributeName) as BooleanAttribute;
-                if (tmpGenericValueAttribute is not null)
+                var rangeChangedAttribute = parameter.GetAttribute(RangeChangedAttributeName) as BooleanAttribute;
+                if (rangeChangedAttribute is not null)
                 {
-                    var currentValue = tmpGenericValueAttribute.AsBoolean();
+                    var currentValue = rangeChangedAttribute.AsBoolean();
                     // Flipping the flag raises a change, which tells listeners the range was
                     // replaced. The true or false value itself carries no meaning.
-                    tmpGenericValueAttribute.ChangeFrom(this, !currentValue);
+                    rangeChangedAttribute.ChangeFrom(this, !currentValue);
                 }
             }
         }
@@ -658,13 +658,13 @@ namespace ATV320ParametersManager
                 }
             }
 
-            foreach (var tmpStruct in dicoGpByConfId.Values)
+            foreach (var gp in dicoGpByConfId.Values)
             {
                 // Each interpreter is finalized under the shared access lock, so no other locked
                 // access can overlap its finalization.
                 lock (LockAccess)
                 {
-                    tmpStruct.ps3Interpreter.FinalizePam();
+                    gp.ps3Interpreter.FinalizePam();
                 }
             }
             // Runs last so that the base state is still available while the interpreters are
@@ -746,7 +746,7 @@ namespace ATV320ParametersManager
                             {
                                 // Mnemos that are not in the RAM configuration, or that have no
                                 // value attribute, are skipped.
-                                var parameter = (IParameter)RamConfiguration.GetParameter(kv.Key);
+                                var parameter = RamConfiguration.GetParameter(kv.Key);
                                 if (parameter is not null)
                                 {
                                     var tmpAtt = parameter.GetAttribute(_ATTRIBUTE_VALUE);
