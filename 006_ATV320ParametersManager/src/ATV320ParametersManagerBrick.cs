@@ -48,7 +48,6 @@ namespace ATV320ParametersManager
         private const string procParamModifiedAttributePath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#ProcessParameterModified";
         private const string RmpmGroupPath = "MDL#ExtraDataPM|GRP#Monitoring|GRP#Monitoring.TVMonitoring|GRP#Monitoring.TVMonitoring.ATV320Node|GRP#Monitoring.TVMonitoring.DeviceParametersNode|GRP#Monitoring.TVMonitoring.RMPM";
         private const string TdcmGroupPath = "MDL#ExtraDataPM|GRP#Monitoring|GRP#Monitoring.TVMonitoring|GRP#Monitoring.TVMonitoring.ATV320Node|GRP#Monitoring.TVMonitoring.DeviceParametersNode|GRP#Monitoring.TVMonitoring.TDCM";
-        private const string MODEL_PATH = "ATV320#DEV#Drive#DeviceModule.CD.ParameterModel";
         private const string _DEVICEPM_MODEL_ID = "DeviceParameters";
         private const string BrhParameter = "BRH";
         private const string _GP_CONF0 = "Cfg0";
